@@ -1,0 +1,1139 @@
+using Microsoft.Win32;
+using RightFax.DocTransport;
+using RightFax.LicensingApi;
+using RightFax.Toolbox;
+using RightFax.Toolbox.Conversion;
+using RightFax.Toolbox.Persistence;
+using RightFax.Toolbox.Security.Cryptography;
+using RightFax.Wcf;
+using RightFax.Wcf.Interfaces;
+using StandardServices;
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+using System.ServiceModel;
+using System.Timers;
+
+internal partial class Module1
+{
+  internal static unsafe void delete(void* memory, void* place)
+  {
+  }
+
+  internal static unsafe void RegisterExitHandler()
+  {
+    Module1._atexit_m(&bgr);
+  }
+
+  internal static unsafe sbyte* RF_STRCPY(
+    sbyte* pszDst,
+    sbyte* pszSrc,
+    int nMax)
+  {
+    lstrcpynA(pszDst, pszSrc, nMax);
+    if (nMax > 0)
+      *(sbyte*) ((int) nMax + (int) pszDst - 1) = (sbyte) 0;
+    return pszDst;
+  }
+
+  internal static unsafe void DestroyIteratorBase(std._Iterator_base12* c)
+  {
+  }
+
+  internal static unsafe void DestroyActivityState(
+    CDTActivityState* c)
+  {
+    Module1.ceg((CRFTableInfo*) c);
+  }
+
+  internal static unsafe void DestroyActivitiesInfo(
+    CDTActivitiesInfoType* c)
+  {
+    Module1.bjk((cf*) ((int) c + 2170));
+  }
+
+  internal static unsafe void DestroyProfile(
+    RFProfile* c)
+  {
+  }
+
+  internal static unsafe cf* ConstructString(cf* c)
+  {
+    Module1.InitString(c, true);
+    return c;
+  }
+
+  internal static unsafe cf* ConstructString(
+    cf* c,
+    string rhs)
+  {
+    Module1.InitString(c, true);
+    Module1.AssignString(c, rhs);
+    return c;
+  }
+
+  internal static unsafe void DestroyString(cf* c)
+  {
+    Module1.bjk(c);
+  }
+
+  internal static unsafe void DestroyWideString(ch* c)
+  {
+    Module1.bjo(c);
+  }
+
+  internal static unsafe void UpdateStringLength(cf.WriteTo* c)
+  {
+    int num;
+    sbyte* src1 = (sbyte*) *(int*) *(int*) c;
+    if (src1 != null)
+      num = lstrlenA(src1);
+    else
+      num = 0;
+    *(int*) ((int) *(int*) c + 4) = num;
+  }
+
+  internal static unsafe void DestroyStringNode(
+    std.ct* c)
+  {
+    Module1.bjk((cf*) c);
+  }
+
+  internal static unsafe void InitString(
+    cf* c,
+    [MarshalAs(UnmanagedType.U1)] bool bFirst)
+  {
+    *(int*) c = 0;
+    *(int*) ((int) c + 4) = 0;
+    *(int*) ((int) c + 8) = 0;
+    if (!bFirst && *(int*) ((int) c + 16) != 0 && *(int*) ((int) c + 12) != 0)
+      return;
+    Module1.SetStringDefaults(c);
+  }
+
+  internal static unsafe cf* CopyString(
+    cf* c,
+    cf* rhs)
+  {
+    sbyte* p = (sbyte*) *(int*) rhs;
+    int L;
+    if (p != null)
+      L = lstrlenA(p);
+    else
+      L = 0;
+    return Module1.bjj(c, p, L);
+  }
+
+  internal static unsafe void DecrementCount(std.da* c)
+  {
+    int num = *(int*) ((int) c + 16);
+    if (num == 0)
+      return;
+    int i = num - 1;
+    *(int*) ((int) c + 16) = i;
+    if (i == 0)
+      *(int*) ((int) c + 12) = 0;
+    else
+      *(int*) ((int) c + 12) = *(int*) ((int) c + 12) + 1;
+  }
+
+  internal static unsafe void EraseStringTreeNodes(std.cn* c, std.dd* _Rootnode)
+  {
+    std.dd* p = _Rootnode;
+    if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
+      return;
+    do
+    {
+      Module1.EraseStringTreeNodes(c, (std.dd*) *(int*) ((int) p + 8));
+      p = (std.dd*) *(int*) p;
+      Module1.bjk((cf*) ((int) _Rootnode + 16));
+      Module1.delete((void*) _Rootnode);
+      _Rootnode = p;
+    }
+    while (*(sbyte*) ((int) p + 13) == (sbyte) 0);
+  }
+
+  internal static unsafe void DestroyTreeValue(std.dp* c)
+  {
+  }
+
+  internal static unsafe void SetStringDefaults(cf* c)
+  {
+    *(int*) ((int) c + 16) = Module1.vj;
+    *(int*) ((int) c + 12) = Module1.vi;
+  }
+
+  internal static unsafe void InitWideString(
+    ch* c,
+    [MarshalAs(UnmanagedType.U1)] bool bFirst)
+  {
+    *(int*) c = 0;
+    *(int*) ((int) c + 4) = 0;
+    *(int*) ((int) c + 8) = 0;
+    if (!bFirst && *(int*) ((int) c + 16) != 0 && *(int*) ((int) c + 12) != 0)
+      return;
+    Module1.SetWideStringDefaults(c);
+  }
+
+  internal static unsafe CDTDatabase** AllocateDatabasePointers(
+    std.ds* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 1073741823;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count << 2);
+      if (p == null)
+      {
+        Module1.cer();
+        return (CDTDatabase**) 0;
+      }
+    }
+    return (CDTDatabase**) p;
+  }
+
+  internal static unsafe void FreeListNode(
+    std.du* c,
+    std.dc* _Pnode)
+  {
+    Module1.delete((void*) _Pnode);
+  }
+
+  internal static unsafe void SetWideStringDefaults(ch* c)
+  {
+    *(int*) ((int) c + 16) = Module1.vl;
+    *(int*) ((int) c + 12) = Module1.vk;
+  }
+
+  internal static unsafe CDTDatabase*** AllocateDatabasePointerArrays(
+    std.dy* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 1073741823;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count << 2);
+      if (p == null)
+      {
+        Module1.cer();
+        return (CDTDatabase***) 0;
+      }
+    }
+    return (CDTDatabase***) p;
+  }
+
+  internal static unsafe void FreeWideChars(char* psz)
+  {
+    free((void*) psz);
+  }
+
+  internal static unsafe char* AllocateWideChars(int lChars)
+  {
+    return (char*) calloc(2U, (uint) lChars);
+  }
+
+  internal static unsafe cf* AssignString(
+    cf* c,
+    string str)
+  {
+    if (str == null)
+    {
+      Module1.bjk(c);
+      return c;
+    }
+    IntPtr stringAnsi = Marshal.StringToHGlobalAnsi(str);
+    Module1.bji(c, (sbyte*) stringAnsi.ToPointer());
+    Marshal.FreeHGlobal(stringAnsi);
+    return c;
+  }
+
+  internal static unsafe void DestroyStringTreeNode(std.cn* c, std.dd* _Newnode)
+  {
+    Module1.bjk((cf*) ((int) _Newnode + 16));
+    Module1.delete((void*) _Newnode);
+  }
+
+  internal static unsafe void FreeTreeNode(std.eg* c, std.dd* _Pnode)
+  {
+    Module1.delete((void*) _Pnode);
+  }
+
+  internal static unsafe void FreeMapNode(std.eh* c, std.dh* _Pnode)
+  {
+    Module1.delete((void*) _Pnode);
+  }
+
+  internal static unsafe std.dc* AllocateListNodes(
+    std.ea* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 357913941;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count * 12U);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std.dc*) 0;
+      }
+    }
+    return (std.dc*) p;
+  }
+
+  internal static unsafe std.dd* AllocateTreeNodes(
+    std.dw* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 107374182;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count * 40U);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std.dd*) 0;
+      }
+    }
+    return (std.dd*) p;
+  }
+
+  internal static unsafe std.dh* AllocateMapNodes(
+    std.ej* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 178956970;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count * 24U);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std.dh*) 0;
+      }
+    }
+    return (std.dh*) p;
+  }
+
+  internal static unsafe std.dd* AllocateTreeNodes(uint _Count, std.dd* _Hint)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 107374182;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count * 40U);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std.dd*) 0;
+      }
+    }
+    return (std.dd*) p;
+  }
+
+  internal static unsafe std.dh* AllocateMapNodes(uint _Count, std.dh* _Hint)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 178956970;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count * 24U);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std.dh*) 0;
+      }
+    }
+    return (std.dh*) p;
+  }
+
+  internal static unsafe void ReadBoardDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
+  {
+    brpcdata* offset = (brpcdata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+  }
+
+  internal static unsafe void ReadCmdDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
+  {
+    cmddata* offset = (cmddata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+  }
+
+  internal static unsafe void ReadRuleDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
+  {
+    ruledata* offset = (ruledata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+  }
+
+  internal static unsafe void ReadTableInfoConformance(_MIDL_STUB_MESSAGE* pStubMsg)
+  {
+    tagRPCDestinationTableInfo* offset = (tagRPCDestinationTableInfo*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+  }
+
+  internal static unsafe uint RemoteBoardRead(void* rpc_handle, void* phContext, uint ulLength, byte* inBuf)
+  {
+    return fread((void*) inBuf, 1U, ulLength, (_iobuf*) *(int*) ((int) phContext + 4));
+  }
+
+  internal static unsafe uint RemoteBoardWrite(
+    void* rpc_handle,
+    void* phContext,
+    uint ulLength,
+    byte* outBuf)
+  {
+    return fwrite((void*) outBuf, 1U, ulLength, (_iobuf*) *(int*) ((int) phContext + 4));
+  }
+
+  internal static unsafe uint RemoteBoardCopy(void* rpc_handle, byte* pszSource, byte* pszDest)
+  {
+    int lastError;
+    if ((long) CopyFileA((sbyte*) pszSource, (sbyte*) pszDest, 0) != 0L)
+      lastError = 0;
+    else
+      lastError = (int) GetLastError();
+    return (uint) lastError;
+  }
+
+  internal static unsafe uint RemoteBoardFindClose(void* rpc_handle, void** pphContext)
+  {
+    FIND_CONTEXT_TYPE* voidPtr = (FIND_CONTEXT_TYPE*) *(int*) pphContext;
+    if (voidPtr != null)
+    {
+      FindClose((void*) *(int*) ((int) voidPtr + 4));
+      MIDL_user_free((void*) *(int*) pphContext);
+      *(int*) pphContext = 0;
+    }
+    return 0;
+  }
+
+  internal static unsafe uint RemoteBoardClose(void* rpc_handle, void** pphContext)
+  {
+    uint num = 0;
+    FILE_CONTEXT_TYPE* voidPtr = (FILE_CONTEXT_TYPE*) *(int*) pphContext;
+    if (voidPtr != null && fclose((_iobuf*) *(int*) ((int) voidPtr + 4)) == 0)
+    {
+      MIDL_user_free((void*) *(int*) pphContext);
+      *(int*) pphContext = 0;
+      num = 1U;
+    }
+    return num;
+  }
+
+  internal static unsafe uint RemoteBoardChkXmitByGuid(
+    void* rpc_handle,
+    byte* pszFaxGuid,
+    ushort usType,
+    cmddata* pCmdData)
+  {
+    return Module1.remoteBoardChkXmit(rpc_handle, 0, pszFaxGuid, usType, pCmdData);
+  }
+
+  internal static unsafe uint remoteBoardQueueDelete(
+    void* rpc_handle,
+    int lID,
+    byte* pszFaxGuid)
+  {
+    uint connection = Module1.AcceptConnection(rpc_handle);
+    if (connection != 0U)
+      return connection;
+    if (lID == 0)
+      Module1.DeleteQueuedByGuid((sbyte*) pszFaxGuid);
+    else
+      Module1.DeleteQueued(lID);
+    return 0;
+  }
+
+  internal static unsafe uint RemoteBoardQueueDeleteByGuid(void* rpc_handle, byte* pszFaxGuid)
+  {
+    return Module1.remoteBoardQueueDelete(rpc_handle, 0, pszFaxGuid);
+  }
+
+  internal static unsafe uint FindFirstRule(
+    void* rpc_handle,
+    void** pphContext,
+    ruledata* pData,
+    ushort* pusNumRules)
+  {
+    uint connection = Module1.AcceptConnection(rpc_handle);
+    if (connection != 0U)
+      return connection;
+    FINDRULE_CONTEXT_TYPE* findruleContextTypePtr = (FINDRULE_CONTEXT_TYPE*) Module1.MIDL_user_allocate(12U);
+    *(int*) findruleContextTypePtr = 4;
+    *(int*) ((int) findruleContextTypePtr + 8) = LCRGetRuleCount();
+    *(int*) ((int) findruleContextTypePtr + 4) = 0;
+    LCRGetRule(0, (LCRROUTEENTRY*) ((int) pData + 4));
+    *(short*) pusNumRules = (short) *(int*) ((int) findruleContextTypePtr + 8);
+    *(short*) pData = (short) 0;
+    *(short*) ((int) pData + 2) = (short) 1024;
+    *(int*) pphContext = (int) findruleContextTypePtr;
+    return 0;
+  }
+
+  internal static unsafe uint FindNextRule(void* rpc_handle, void* phContext, ruledata* pData)
+  {
+    uint connection = Module1.AcceptConnection(rpc_handle);
+    if (connection != 0U)
+      return connection;
+    *(short*) ((int) pData + 2) = (short) 0;
+    *(short*) pData = (short) 0;
+    int num1 = *(int*) ((int) phContext + 4);
+    if (num1 >= *(int*) ((int) phContext + 8) - 1)
+      return 1;
+    int num2 = num1 + 1;
+    *(int*) ((int) phContext + 4) = num2;
+    LCRGetRule(num2, (LCRROUTEENTRY*) ((int) pData + 4));
+    *(short*) ((int) pData + 2) = (short) 1024;
+    return 0;
+  }
+
+  internal static unsafe uint LoadPrefixTableNames(void* rpc_handle, int* plMaxNames, byte* pszNames)
+  {
+    return Module1.dtLoadDestinationTableNames((sbyte*) pszNames, *plMaxNames, plMaxNames);
+  }
+
+  internal static unsafe uint LoadPrefixTable(
+    void* rpc_handle,
+    byte* pszTableName,
+    int* plMaxEntries,
+    byte* pszEntries)
+  {
+    return Module1.dtLoadDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszEntries, *plMaxEntries, 0, 0, plMaxEntries, (int*) 0);
+  }
+
+  internal static unsafe uint SavePrefixTable(
+    void* rpc_handle,
+    byte* pszTableName,
+    int lLenEntries,
+    byte* pszEntries)
+  {
+    return 120;
+  }
+
+  internal static unsafe uint LoadEFSPNames(void* rpc_handle, int* plMaxNames, byte* pszNames)
+  {
+    return (uint) Module1.GetCurrentQueues((sbyte*) pszNames, plMaxNames);
+  }
+
+  internal static unsafe uint FindCloseRule(void* rpc_handle, void** pphContext)
+  {
+    uint num = (uint) *(int*) pphContext;
+    if (num != 0U)
+    {
+      Module1.MIDL_user_free((void*) num);
+      *(int*) pphContext = 0;
+    }
+    return 0;
+  }
+
+  internal static unsafe uint FindDownedServer(
+    void* rpc_handle,
+    void** pphContext,
+    int lMode,
+    uint* pulRuleNum,
+    byte* pszServer,
+    ushort* pusProtocol,
+    byte* pszReason,
+    uint* pulTimeToRestore)
+  {
+    uint num = 0;
+    if (lMode == 0)
+    {
+      DOWNSRV_CONTEXT_TYPE* voidPtr = (DOWNSRV_CONTEXT_TYPE*) Module1.MIDL_user_allocate(16U);
+      *(int*) voidPtr = 6;
+      Module1.GetDownServerList((DOWNSRVREASON**) ((int) voidPtr + 4), (int*) ((int) voidPtr + 8));
+      if (*(int*) ((int) voidPtr + 8) == 0)
+      {
+        Module1.MIDL_user_free((void*) voidPtr);
+        *(int*) pphContext = 0;
+        return 1;
+      }
+      *(int*) ((int) voidPtr + 12) = 0;
+      lMode = 1;
+      *(int*) pphContext = (int) voidPtr;
+    }
+    if (lMode == 1)
+    {
+      DOWNSRV_CONTEXT_TYPE* downsrvContextTypePtr = (DOWNSRV_CONTEXT_TYPE*) *(int*) pphContext;
+      if (downsrvContextTypePtr != null)
+      {
+        int num1 = *(int*) ((int) downsrvContextTypePtr + 12);
+        if (num1 >= *(int*) ((int) downsrvContextTypePtr + 8))
+          return 1;
+        DOWNSRVREASON* entry = (DOWNSRVREASON*) (num1 * 186 + *(int*) ((int) downsrvContextTypePtr + 4));
+        *(int*) ((int) downsrvContextTypePtr + 12) = num1 + 1;
+        *(int*) pulRuleNum = *(int*) entry;
+        *pusProtocol = *(ushort*) ((int) entry + 52);
+        *(int*) pulTimeToRestore = *(int*) ((int) entry + 182);
+        lstrcpynA((sbyte*) pszServer, (sbyte*) ((int) entry + 4), 48);
+        *(sbyte*) ((int) pszServer + 47) = (sbyte) 0;
+        lstrcpynA((sbyte*) pszReason, (sbyte*) ((int) entry + 54), 128);
+        *(sbyte*) ((int) pszReason + 127) = (sbyte) 0;
+        return 0;
+      }
+      num = 2U;
+    }
+    if (lMode == 2)
+    {
+      DOWNSRV_CONTEXT_TYPE* downsrvContextTypePtr = (DOWNSRV_CONTEXT_TYPE*) *(int*) pphContext;
+      if (downsrvContextTypePtr != null)
+      {
+        free((void*) *(int*) ((int) downsrvContextTypePtr + 4));
+        MIDL_user_free((void*) *(int*) pphContext);
+        *(int*) pphContext = 0;
+      }
+      else
+        num = 2U;
+    }
+    return num;
+  }
+
+  internal static unsafe uint GetRuleTestResults(
+    void* rpc_handle,
+    void* phContext,
+    uint* pulRuleNum,
+    byte* pszReason)
+  {
+    uint num = 0;
+    if (phContext != null)
+    {
+      int num1 = *(int*) ((int) phContext + 12);
+      if (num1 >= *(int*) ((int) phContext + 8))
+        num = 1U;
+      else
+      {
+        RULEDIAGS* entry = (RULEDIAGS*) (num1 * 80 + *(int*) ((int) phContext + 4));
+        *(int*) ((int) phContext + 12) = num1 + 1;
+        lstrcpynA((sbyte*) pszReason, (sbyte*) entry, 256);
+        *(sbyte*) ((int) pszReason + 255) = (sbyte) 0;
+        *(int*) pulRuleNum = *(int*) ((int) phContext + 12);
+      }
+    }
+    else
+      num = 2U;
+    return num;
+  }
+
+  internal static unsafe uint CloseRuleTest(void* rpc_handle, void** pphContext)
+  {
+    uint num1 = 0;
+    RULETST_CONTEXT_TYPE* voidPtr = (RULETST_CONTEXT_TYPE*) *(int*) pphContext;
+    if (voidPtr != null)
+    {
+      uint num2 = (uint) *(int*) ((int) voidPtr + 4);
+      if (num2 != 0U)
+        free((void*) num2);
+      Module1.MIDL_user_free((void*) *(int*) pphContext);
+      *(int*) pphContext = 0;
+    }
+    else
+      num1 = 2U;
+    return num1;
+  }
+
+  internal static unsafe uint ResetDownedServers(void* rpc_handle)
+  {
+    Module1.LCRResetDownedServers();
+    return 0;
+  }
+
+  internal static uint HexDigitValue(sbyte c)
+  {
+    if ((int) c > 57)
+      return (uint) ((int) c - 55);
+    return (uint) ((int) c - 48);
+  }
+
+  internal static unsafe uint TestMLConnection(
+    void* rpc_handle,
+    rpcmlgeneralinfo* pGenInfo,
+    rpcmlaccountinfo* pAcctInfo,
+    byte* pErrorString)
+  {
+    return 0;
+  }
+
+  internal static unsafe uint GetActLogStats2(
+    void* rpc_handle,
+    uint* pulCounterStartDate,
+    uint* pulPagesSent,
+    uint* pulFaxesSent,
+    uint* pulPagesRcvd,
+    uint* pulFaxesRcvd,
+    uint* pulIPPlusFaxesSent,
+    uint* pulIPPlusFaxesRcvd)
+  {
+    return Module1.ActLogGetStatus(pulCounterStartDate, pulPagesSent, pulFaxesSent, pulPagesRcvd, pulFaxesRcvd, pulIPPlusFaxesSent, pulIPPlusFaxesRcvd);
+  }
+
+  internal static unsafe uint LoadDestinationTableInfo(
+    void* rpc_handle,
+    tagRPCDestinationTableInfo* pDstTblInfo)
+  {
+    DestinationTableInfo* tableInfo = (DestinationTableInfo*) ((int) pDstTblInfo + 4);
+    *(short*) pDstTblInfo = (short) 0;
+    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    return Module1.dtLoadDestinationTableInfo((sbyte*) ((int) tableInfo + 4), tableInfo);
+  }
+
+  internal static unsafe uint SaveDestinationTableInfo(
+    void* rpc_handle,
+    tagRPCDestinationTableInfo* pDstTblInfo)
+  {
+    *(short*) pDstTblInfo = (short) 0;
+    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    return Module1.dtSaveDestinationTableInfo((DestinationTableInfo*) ((int) pDstTblInfo + 4));
+  }
+
+  internal static unsafe uint DeleteDestinationTable(
+    void* rpc_handle,
+    tagRPCDestinationTableInfo* pDstTblInfo)
+  {
+    *(short*) pDstTblInfo = (short) 0;
+    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    return Module1.dtDeleteDestinationTableInfo((DestinationTableInfo*) ((int) pDstTblInfo + 4));
+  }
+
+  internal static unsafe uint LoadDestinationTableEntries(
+    void* rpc_handle,
+    byte* pszTableName,
+    int iStartEntry,
+    int* plNumEntries,
+    int* plBytesEntries,
+    byte* pszzEntries)
+  {
+    return Module1.dtLoadDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszzEntries, *plBytesEntries, iStartEntry, *plNumEntries, plBytesEntries, plNumEntries);
+  }
+
+  internal static unsafe uint InsertDestinationTableEntries(
+    void* rpc_handle,
+    byte* pszTableName,
+    int lBytesEntries,
+    byte* pszzEntries)
+  {
+    return Module1.dtInsertDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszzEntries, lBytesEntries);
+  }
+
+  internal static unsafe uint DeleteDestinationTableEntries(
+    void* rpc_handle,
+    byte* pszTableName,
+    int lBytesEntries,
+    byte* pszzEntries)
+  {
+    return Module1.dtDeleteDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszzEntries, lBytesEntries);
+  }
+
+  internal static unsafe void* MIDL_user_allocate(uint len)
+  {
+    return calloc(1U, len);
+  }
+
+  internal static unsafe void MIDL_user_free(void* ptr)
+  {
+    free(ptr);
+  }
+
+  internal static unsafe void CloseRegKey(ATL.CRegKey* c)
+  {
+    uint hKey = (uint) *(int*) c;
+    if (hKey != 0U)
+    {
+      RegCloseKey((HKEY__*) hKey);
+      *(int*) c = 0;
+    }
+    *(int*) ((int) c + 4) = 0;
+  }
+
+  internal static unsafe void FreeCallingCardTable()
+  {
+    if (Module1.ya == null || WaitForSingleObject(Module1.yd, uint.MaxValue) != 0U)
+      return;
+    free((void*) Module1.ya);
+    Module1.ya = (sbyte*) 0;
+    ReleaseMutex(Module1.yd);
+  }
+
+  internal static unsafe void CloseRegKey(RRegKey* c)
+  {
+    uint hKey = (uint) *(int*) c;
+    if (hKey != 0U)
+    {
+      RegCloseKey((HKEY__*) hKey);
+      *(int*) c = 0;
+    }
+    *(int*) ((int) c + 4) = 0;
+  }
+
+  internal static unsafe void InitCallingCardTable()
+  {
+    if (Module1.yd == null)
+      Module1.yd = CreateMutexA((_SECURITY_ATTRIBUTES*) 0, 0, (sbyte*) 0);
+    Module1.ReadCallingCardTable();
+  }
+
+  internal static unsafe void DeinitCallingCardTable()
+  {
+    if (Module1.yd != null)
+    {
+      CloseHandle(Module1.yd);
+      Module1.yd = (void*) 0;
+    }
+    if (Module1.ya == null)
+      return;
+    free((void*) Module1.ya);
+    Module1.ya = (sbyte*) 0;
+  }
+
+  internal static unsafe void UpdateWideStringLength(ch.WriteTo* c)
+  {
+    int num;
+    char* src1 = (char*) *(int*) *(int*) c;
+    if (src1 != null)
+      num = lstrlenW(src1);
+    else
+      num = 0;
+    *(int*) ((int) *(int*) c + 4) = num;
+  }
+
+  internal static unsafe std.ck* InitStringTree(std.ck* c)
+  {
+    *(int*) c = 0;
+    *(int*) ((int) c + 4) = 0;
+    *(int*) c = (int) Module1.blg((std.dz*) c, 0, 0);
+    return c;
+  }
+
+  internal static unsafe std.cm* InitList(
+    std.cm* c)
+  {
+    *(int*) c = 0;
+    *(int*) ((int) c + 4) = 0;
+    *(int*) c = (int) Module1.boe((std.dv*) c);
+    return c;
+  }
+
+  internal static unsafe std.cp* InitMap(std.cp* c)
+  {
+    *(int*) c = 0;
+    *(int*) ((int) c + 4) = 0;
+    *(int*) c = (int) Module1.bof((std.ei*) c);
+    return c;
+  }
+
+  internal static unsafe void FreeListHead(std.du* c)
+  {
+    Module1.delete((void*) *(int*) c);
+  }
+
+  internal static unsafe void FreeTreeHead(std.de* c)
+  {
+    Module1.delete((void*) *(int*) c);
+  }
+
+  internal static unsafe void FreeMapHead(
+    std.di* c)
+  {
+    Module1.delete((void*) *(int*) c);
+  }
+
+  internal static unsafe void OrphanIterators(std.dt* c)
+  {
+    Module1.cet((std._Container_base12*) c);
+  }
+
+  internal static unsafe void DecrementCountOnly(std.da* c)
+  {
+    int num = *(int*) ((int) c + 16);
+    if (num == 0)
+      return;
+    int i = num - 1;
+    *(int*) ((int) c + 16) = i;
+    if (i == 0)
+      *(int*) ((int) c + 12) = 0;
+  }
+
+  internal static unsafe void FreeContainerProxy(std.dr* c)
+  {
+    Module1.cdu((std._Container_base12*) c);
+    Module1.delete((void*) *(int*) c);
+    *(int*) c = 0;
+  }
+
+  internal static unsafe void EraseMapNodes(std.df* c, std.dh* _Rootnode)
+  {
+    std.dh* p = _Rootnode;
+    if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
+      return;
+    do
+    {
+      Module1.EraseMapNodes(c, (std.dh*) *(int*) ((int) p + 8));
+      p = (std.dh*) *(int*) p;
+      Module1.delete((void*) _Rootnode);
+      _Rootnode = p;
+    }
+    while (*(sbyte*) ((int) p + 13) == (sbyte) 0);
+  }
+
+  internal static unsafe std._Container_proxy* AllocateContainerProxies(
+    std.ic* c,
+    uint _Count)
+  {
+    void* p = (void*) 0;
+    if ((int) _Count != 0)
+    {
+      int num = 536870911;
+      if ((long) num >= (long) _Count)
+        p = Module1.@new(_Count << 3);
+      if (p == null)
+      {
+        Module1.cer();
+        return (std._Container_proxy*) 0;
+      }
+    }
+    return (std._Container_proxy*) p;
+  }
+
+  internal static unsafe void FreeVersionBlock(VERBLOCK* pblock)
+  {
+    uint hKey = (uint) *(int*) pblock;
+    if (hKey != 0U)
+      free((void*) hKey);
+    memset((void*) pblock, 0, 8U);
+  }
+
+  internal static unsafe CFileVersion* ConstructFileVersion(CFileVersion* c, HINSTANCE__* hModule)
+  {
+    *(short*) ((int) c + 588) = (short) 0;
+    *(short*) ((int) c + 590) = (short) 0;
+    *(short*) ((int) c + 592) = (short) 0;
+    *(short*) ((int) c + 594) = (short) 0;
+    memset((void*) c, 0, 64U);
+    memset((void*) ((int) c + 596), 0, 8U);
+    memset((void*) ((int) c + 604), 0, 3120U);
+    sbyte* pszPath = (sbyte*) ((int) c + 3724);
+    GetModuleFileNameA(hModule, pszPath, 260U);
+    Module1.bom(c, pszPath);
+    return c;
+  }
+
+  internal static unsafe void DestroyFileVersion(CFileVersion* c)
+  {
+    Module1.FreeVersionBlock((VERBLOCK*) ((int) c + 596));
+  }
+
+  internal static unsafe uint SetTrailingBackslash(sbyte* pszPath, uint dwLen, int fBackslash)
+  {
+    uint num1 = 0;
+    int L = lstrlenA(pszPath);
+    if (L > 0 && ((int) *(sbyte*) ((int) pszPath + L - 1) == 92 ? 1 : 0) != fBackslash)
+    {
+      if (fBackslash != 0)
+      {
+        if (L < (int) dwLen)
+        {
+          *(sbyte*) (L + (int) pszPath) = (sbyte) 92;
+          *(sbyte*) ((int) L + (int) pszPath + 1) = (sbyte) 0;
+        }
+        else
+          num1 = 1U;
+      }
+      else
+        *(sbyte*) ((int) L + (int) pszPath - 1) = (sbyte) 0;
+    }
+    return num1;
+  }
+
+  internal static void RegisterAutoStart()
+  {
+    new AutoExecOnStartup();
+  }
+
+  internal static unsafe int SetRegStringValue(ATL.CRegKey* c, sbyte* pszValueName, sbyte* pszValue, uint dwType)
+  {
+    if (pszValue == null)
+      return 13;
+    return RegSetValueExA((HKEY__*) *(int*) c, pszValueName, 0U, dwType, (byte*) pszValue, strlen(pszValue) + 1U);
+  }
+
+  internal static unsafe void DestroyDestinationGroups(CDestinationGroups* c)
+  {
+    Module1.ceg((CRFTableInfo*) c);
+  }
+
+  internal static unsafe void DestroyDestinations(CDestinations* c)
+  {
+    Module1.ceg((CRFTableInfo*) c);
+  }
+
+  internal static unsafe void* DeleteDatabase(CRFDatabase* c, uint flags)
+  {
+    Module1.cdz(c);
+    if (((int) flags & 1) != 0)
+      Module1.delete((void*) c);
+    return (void*) c;
+  }
+
+  internal static unsafe uint ReleaseDatabase(CRFDatabase** pdb)
+  {
+    CRFDatabase* c = (CRFDatabase*) *(int*) pdb;
+    if (c != null)
+    {
+      Module1.cdz(c);
+      Module1.delete((void*) c);
+    }
+    *(int*) pdb = 0;
+    return 0;
+  }
+
+  internal static unsafe void DestroyMultiTableInfo(CRFMultiTableInfo* c)
+  {
+    Module1.ceg((CRFTableInfo*) c);
+  }
+
+  internal static unsafe void DestroyDialingRules(CDTDialingRules* c)
+  {
+    Module1.ceg((CRFTableInfo*) c);
+  }
+
+  internal static unsafe sbyte* RF_STRCAT(
+    sbyte* pszDst,
+    sbyte* pszSrc,
+    int nMax)
+  {
+    StrNCatA(pszDst, pszSrc, nMax);
+    if (nMax > 0)
+      *(sbyte*) ((int) nMax + (int) pszDst - 1) = (sbyte) 0;
+    return pszDst;
+  }
+
+  internal static unsafe void ServiceCtrl(uint dwCtrlCode)
+  {
+    if (dwCtrlCode != 1U)
+    {
+      Module1.ReportStatusToSCMgr(4U, 0U, 0U, 0U);
+    }
+    else
+    {
+      Module1.ReportStatusToSCMgr(3U, 0U, 1U, 15000U);
+      SetEvent(Module1.hEventDone);
+    }
+  }
+
+  internal static unsafe int MyConsoleCtrlHandler(uint dwEventType)
+  {
+    switch (dwEventType)
+    {
+      case 0:
+      case 1:
+      case 6:
+        SetEvent(Module1.hEventDone);
+        return 1;
+      default:
+        return 0;
+    }
+  }
+
+  internal static unsafe void UpdateRuleFlag(
+    CDTDialingRules.INFOTYPE* c)
+  {
+    if (*(byte*) ((int) c + 1072) == (byte) 0)
+      *(int*) ((int) c + 164) = *(int*) ((int) c + 164) | 1024;
+    else
+      *(int*) ((int) c + 164) = *(int*) ((int) c + 164) & -1025;
+  }
+
+  internal static unsafe int CompareEntriesDescending(void* elem1, void* elem2)
+  {
+    int num = *(int*) ((int) elem2 + 4) - *(int*) ((int) elem1 + 4);
+    if (num == 0)
+      num = *(int*) ((int) elem2 + 8) - *(int*) ((int) elem1 + 8);
+    return num;
+  }
+
+  internal static unsafe int regGetString(sbyte* pszRegPath, sbyte* pszValue, uint dwLen)
+  {
+    return Module1.regGetValue(pszRegPath, (void*) pszValue, dwLen, 1U);
+  }
+
+  internal static unsafe int regGetNumber(sbyte* pszRegPath, uint* pdwValue)
+  {
+    return Module1.regGetValue(pszRegPath, (void*) pdwValue, 4U, 4U);
+  }
+
+  internal static unsafe RFTimeSpan* InitTimeSpan(
+    RFTimeSpan* c,
+    double days,
+    double hours,
+    double minutes,
+    double seconds,
+    double milliseconds)
+  {
+    *(long*) c = (long) (days * 10.0 * 1000.0 * 1000.0 * 60.0 * 60.0 * 24.0 + 0.5);
+    *(long*) c += (long) (hours * 10.0 * 1000.0 * 1000.0 * 60.0 * 60.0 + 0.5);
+    *(long*) c += (long) (minutes * 10.0 * 1000.0 * 1000.0 * 60.0 + 0.5);
+    *(long*) c += (long) (seconds * 10.0 * 1000.0 * 1000.0 + 0.5);
+    *(long*) c += (long) (milliseconds * 10.0 * 1000.0 + 0.5);
+    return c;
+  }
+
+  internal static int GetCachedState()
+  {
+    if (Module1.aqx == uint.MaxValue)
+      Module1.aqx = (uint) Module1.bqs();
+    return (int) Module1.aqx != 0 ? 1 : 0;
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool IsStateActive()
+  {
+    if (Module1.GetCachedState() == 0)
+      return false;
+    int num;
+    if ((int) Module1.bqr() == 0)
+      num = 0;
+    else
+      num = 1;
+    return num != 0;
+  }
+
+  internal static void RecalcCurrentLoad()
+  {
+    Module1.TransportsRecalcCurrentLoad();
+  }
+
+  internal static unsafe int do_senddata(
+    pipe_cmddata* cc,
+    pipe_resultdata* ServerResults,
+    sbyte* pszPhoneNum,
+    sbyte* pszFileName,
+    sbyte* pszSourceServer)
+  {
+    return 50;
+  }
+
+  internal static void DeleteQueued(int lID)
+  {
+    Module1.TransportsDeleteDoc(lID);
+  }
+
+  internal static unsafe void DeleteQueuedByGuid(sbyte* pszFaxGuid)
+  {
+    Module1.TransportsDeleteDocByGuid(pszFaxGuid);
+  }
+}
