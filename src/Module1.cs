@@ -1,19 +1,11 @@
 using Microsoft.Win32;
-using RightFax.DocTransport;
-using RightFax.LicensingApi;
-using RightFax.Toolbox;
-using RightFax.Toolbox.Conversion;
-using RightFax.Toolbox.Persistence;
-using RightFax.Toolbox.Security.Cryptography;
-using RightFax.Wcf;
-using RightFax.Wcf.Interfaces;
-using StandardServices;
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using System.ServiceModel;
 using System.Timers;
+
+namespace DocTransportNET;
 
 internal partial class Module1
 {
@@ -23,7 +15,7 @@ internal partial class Module1
 
   internal static unsafe void RegisterExitHandler()
   {
-    Module1._atexit_m(&bgr);
+    Module1._atexit_m(&ReportAndFreeAll);
   }
 
   internal static unsafe sbyte* RF_STRCPY(
@@ -870,7 +862,7 @@ internal partial class Module1
 
   internal static unsafe void FreeContainerProxy(std.dr* c)
   {
-    Module1.cdu((std._Container_base12*) c);
+    Module1.cet((std._Container_base12*) c);
     Module1.delete((void*) *(int*) c);
     *(int*) c = 0;
   }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using RightFax.LicensingApi;
 
 namespace DocTransportNET
 {
@@ -62,7 +61,7 @@ namespace DocTransportNET
 
         internal static unsafe void InitTableDesc(TABLEDESC* pTD)
         {
-            *(int*)((byte*)pTD + 12L) = (int)CreateMutexA(null, 0, 0);
+            *(int*)((byte*)pTD + 12L) = (int)CreateMutexA(null, 0, null);
         }
 
         internal static unsafe void DeinitTableDesc(TABLEDESC* pTD)
@@ -71,7 +70,7 @@ namespace DocTransportNET
             uint num = *(uint*)((byte*)pTD + 12L);
             if (num != 0U)
             {
-                CloseHandle(num);
+                CloseHandle((void*)num);
                 *(int*)((byte*)pTD + 12L) = 0;
             }
         }
@@ -112,7 +111,7 @@ namespace DocTransportNET
 
         internal static unsafe RFTimeSpan* InitTimeSpanFromMinutes(RFTimeSpan* c, double minutes)
         {
-            _ = bqk(c, 0.0, 0.0, minutes, 0.0, 0.0);
+            _ = InitTimeSpan(c, 0.0, 0.0, minutes, 0.0, 0.0);
             return c;
         }
 
@@ -308,7 +307,7 @@ namespace DocTransportNET
         /// </summary>
         internal static unsafe void* GetSendItemForChannel(listElement* list, [In] ushort usChannel, int* fReleaseSem)
         {
-            if (WaitForSingleObject(*(int*)((byte*)list + 20L), 30000U) != 0U)
+            if (WaitForSingleObject((void*)*(int*)((byte*)list + 20L), 30000U) != 0U)
             {
                 *fReleaseSem = 0;
                 return null;
@@ -336,7 +335,7 @@ namespace DocTransportNET
             // and *fReleaseSem is set to 1 so the caller knows to release it.
             if (*fReleaseSem != 0)
             {
-                _ = ReleaseMutex(*(int*)((byte*)list + 20L));
+                _ = ReleaseMutex((void*)*(int*)((byte*)list + 20L));
             }
             else
             {

@@ -1,0 +1,19 @@
+// Stand-in for the licence library's channel reservation cache. It never holds a reservation,
+// so no channel reservation is ever valid.
+using System;
+
+namespace DocTransportNET
+{
+    internal class ChannelsReservationCache
+    {
+        internal bool HasReservation => false;
+
+        internal ChannelsReservation GetReservation() => throw new InvalidOperationException("no reservation");
+    }
+
+    internal class ChannelsReservation
+    {
+        internal (int Channels, int OemChannels) Request;
+        internal (DateTime Expiration, int _) Response;
+    }
+}
