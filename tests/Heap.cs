@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using Xunit;
@@ -20,6 +22,17 @@ namespace DocTransportNET.Tests
         internal static string S(void* p)
         {
             return new string((sbyte*)p);
+        }
+
+        // What the action prints.
+        internal static string Output(Action action)
+        {
+            TextWriter before = Console.Out;
+            StringWriter text = new StringWriter();
+            Console.SetOut(text);
+            action();
+            Console.SetOut(before);
+            return text.ToString();
         }
 
         internal static void SetValue(string key, string name, uint type, void* data, uint length)
