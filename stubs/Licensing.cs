@@ -13,7 +13,18 @@ namespace DocTransportNET
 
     internal class ChannelsReservation
     {
-        internal (int Channels, int OemChannels) Request;
-        internal (DateTime Expiration, int _) Response;
+        internal Requested Request;
+        internal Responded Response;
+
+        internal class Requested
+        {
+            internal int Channels;
+            internal int OemChannels;
+        }
+
+        internal class Responded
+        {
+            internal DateTime Expiration;
+        }
     }
 }

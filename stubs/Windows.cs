@@ -95,18 +95,21 @@ namespace DocTransportNET
         {
             string path = new string(pattern);
             string dir = Path.GetDirectoryName(path);
-            string first = null;
+            string first;
             try
             {
                 first = Directory.EnumerateFileSystemEntries(dir != "" ? dir : ".", Path.GetFileName(path)).FirstOrDefault();
-                lastError = 2;
             }
             catch (Exception e)
             {
                 lastError = (uint)e.HResult & 0xFFFF;
+                return (void*)-1;
             }
             if (first == null)
+            {
+                lastError = 2;
                 return (void*)-1;
+            }
             *(uint*)data = Directory.Exists(first) ? 16U : 128U;
             byte[] name = Encoding.Default.GetBytes(Path.GetFileName(first));
             Marshal.Copy(name, 0, (IntPtr)(data + 44), Math.Min(name.Length, 259));

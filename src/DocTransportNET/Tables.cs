@@ -90,7 +90,12 @@ namespace DocTransportNET
             fixed (byte* pszPath = "Software\\DocTransportNET\\Queues\0"u8)
                 result = regGetValue((sbyte*)pszPath, pszNames, (uint)*plMaxNames, 7U);
             if (result == 0)
-                *plMaxNames = GetList(pszNames, *plMaxNames).Sum(s => s.Length + 1) + 1;
+            {
+                int n = 0;
+                while (pszNames[n] != 0)
+                    n += lstrlenA(pszNames + n) + 1;
+                *plMaxNames = n + 1;
+            }
             return result;
         }
 
