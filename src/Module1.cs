@@ -937,7 +937,7 @@ internal partial class Module1
     {
       if (fBackslash != 0)
       {
-        if (L < (int) dwLen)
+        if (L < (int) dwLen - 1)
         {
           *(sbyte*) (L + (int) pszPath) = (sbyte) 92;
           *(sbyte*) ((int) L + (int) pszPath + 1) = (sbyte) 0;
@@ -1008,7 +1008,7 @@ internal partial class Module1
     sbyte* pszSrc,
     int nMax)
   {
-    StrNCatA(pszDst, pszSrc, nMax);
+    StrNCatA(pszDst, pszSrc, nMax - lstrlenA(pszDst));
     if (nMax > 0)
       *(sbyte*) ((int) nMax + (int) pszDst - 1) = (sbyte) 0;
     return pszDst;

@@ -33,10 +33,12 @@ namespace DocTransportNET.Tests
             Assert.Equal(0, *(int*)c);
             Assert.Equal(0, *(int*)((int)c + 4));
 
-            sbyte* path = (sbyte*)Module1.@new(16U);
+            sbyte* path = (sbyte*)Module1.@new(32U);
             Module1.RF_STRCAT(Module1.RF_STRCPY(path, A("C:\\fax"), 16), A("\\out"), 16);
             Assert.Equal(0U, Module1.SetTrailingBackslash(path, 16U, 1));
             Assert.Equal("C:\\fax\\out\\", S(path));
+            Module1.RF_STRCAT(path, A(new string('z', 20)), 16);
+            Assert.Equal(0, path[16]);
             Assert.Equal(255, S(Module1.CopyString256((a.ed*)Module1.@new(256U), A(new string('y', 300)))).Length);
         }
 

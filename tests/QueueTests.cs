@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 using static DocTransportNET.Tests.Heap;
@@ -61,6 +62,7 @@ namespace DocTransportNET.Tests
             Assert.Equal(119, S((void*)item).Length);
             Assert.Equal("a user name longer th", S((void*)(item + 256)));
             Assert.Equal("{guid}", S((void*)(item + 1682)));
+            Assert.InRange(*(int*)(item + 982), DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace DocTransportNET
             _send_info* ptr2 = (_send_info*)((byte*)ptr + 256);
             _ = lstrcpynA((sbyte*)ptr2, pszUserID, 22);
             *((sbyte*)ptr2 + 21) = 0;
-            *(int*)((byte*)ptr + 982) = (int)(_time32(null) & 0xFFFFFFF);
+            *(int*)((byte*)ptr + 982) = _time32(null);
             _send_info* ptr3 = (_send_info*)((byte*)ptr + 1682);
             _ = lstrcpynA((sbyte*)ptr3, pszFaxGUID, 0x41);
             *((sbyte*)ptr3 + 64) = 0;
