@@ -100,11 +100,11 @@ namespace DocTransportNET.Tests
         {
             SetValue("Software\\DocTransportNET", "CallingCards", 3U, A("card 1;card 2"), 14U);
             Module1.InitCallingCardTable();
-            Assert.Equal("card 1;card 2", S(Module1.ya));
+            Assert.Equal("card 1;card 2", S(Module1.g_pszCallingCards));
             Module1.FreeCallingCardTable();
-            Assert.True(Module1.ya == null);
+            Assert.True(Module1.g_pszCallingCards == null);
             Module1.DeinitCallingCardTable();
-            Assert.True(Module1.yd == null);
+            Assert.True(Module1.g_hCallingCardMutex == null);
         }
 
         [Fact]
@@ -137,7 +137,7 @@ namespace DocTransportNET.Tests
             uint* value = (uint*)Module1.@new(4U);
             *value = 1U;
             SetValue("Software\\DocTransportNET", "State", 4U, value, 4U);
-            Module1.aqx = uint.MaxValue;
+            Module1.g_ulCachedState = uint.MaxValue;
             Assert.True(Module1.IsStateActive());
             *value = 0U;
             SetValue("Software\\DocTransportNET", "State", 4U, value, 4U);

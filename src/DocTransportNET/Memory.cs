@@ -5,10 +5,10 @@ namespace DocTransportNET
     internal partial class Module1
     {
         // String settings: the block a buffer grows by (+12) and the bytes a character takes (+16).
-        internal static int vi = 32;
-        internal static int vj = 1;
-        internal static int vk = 32;
-        internal static int vl = 2;
+        internal static int StringBlockSize = 32;
+        internal static int StringCharSize = 1;
+        internal static int WideStringBlockSize = 32;
+        internal static int WideStringCharSize = 2;
 
         internal static unsafe void* @new(uint size)
         {
@@ -20,12 +20,12 @@ namespace DocTransportNET
             free(memory);
         }
 
-        internal static void cer()
+        internal static void ThrowOutOfMemory()
         {
             throw new OutOfMemoryException();
         }
 
-        internal static unsafe void bjk(cf* c)
+        internal static unsafe void FreeString(cf* c)
         {
             free((void*)*(int*)c);
             *(int*)c = 0;
@@ -33,18 +33,18 @@ namespace DocTransportNET
             *(int*)((int)c + 8) = 0;
         }
 
-        internal static unsafe void bjo(ch* c)
+        internal static unsafe void FreeWideString(ch* c)
         {
-            bjk((cf*)c);
+            FreeString((cf*)c);
         }
 
-        internal static unsafe cf* bji(cf* c, sbyte* psz)
+        internal static unsafe cf* AssignString(cf* c, sbyte* psz)
         {
-            return bjj(c, psz, lstrlenA(psz));
+            return AssignString(c, psz, lstrlenA(psz));
         }
 
         // The buffer is reused while it holds L characters and a terminator; p may point into it.
-        internal static unsafe cf* bjj(cf* c, sbyte* p, int L)
+        internal static unsafe cf* AssignString(cf* c, sbyte* p, int L)
         {
             int block = *(int*)((int)c + 12);
             int size = ((L + 1) * *(int*)((int)c + 16) + block - 1) / block * block;
@@ -54,7 +54,7 @@ namespace DocTransportNET
             {
                 buf = (sbyte*)@new((uint)size);
                 if (buf == null)
-                    cer();
+                    ThrowOutOfMemory();
                 *(int*)((int)c + 8) = size;
             }
             Buffer.MemoryCopy(p, buf, size, L);
@@ -67,7 +67,7 @@ namespace DocTransportNET
         }
 
         // The head node of a tree: its left, parent and right links point at itself, and it is nil.
-        internal static unsafe std.dd* blg(std.dz* c, int _Larg, int _Rarg)
+        internal static unsafe std.dd* CreateTreeHead(std.dz* c, int _Larg, int _Rarg)
         {
             std.dd* p = AllocateTreeNodes(1U, null);
             *(int*)p = (int)p;
@@ -78,7 +78,7 @@ namespace DocTransportNET
             return p;
         }
 
-        internal static unsafe std.dc* boe(std.dv* c)
+        internal static unsafe std.dc* CreateListHead(std.dv* c)
         {
             std.dc* p = AllocateListNodes((std.ea*)c, 1U);
             *(int*)p = (int)p;
@@ -86,7 +86,7 @@ namespace DocTransportNET
             return p;
         }
 
-        internal static unsafe std.dh* bof(std.ei* c)
+        internal static unsafe std.dh* CreateMapHead(std.ei* c)
         {
             std.dh* p = AllocateMapNodes(1U, null);
             *(int*)p = (int)p;
@@ -98,7 +98,7 @@ namespace DocTransportNET
         }
 
         // The container's proxy (+0) holds its first iterator at +4; each iterator, its proxy at +0 and the next at +4.
-        internal static unsafe void cet(std._Container_base12* c)
+        internal static unsafe void OrphanContainerIterators(std._Container_base12* c)
         {
             if (*(int*)c == 0)
                 return;
@@ -107,16 +107,16 @@ namespace DocTransportNET
         }
 
         // A table holds its current row on the heap at +0.
-        internal static unsafe void ceg(CRFTableInfo* c)
+        internal static unsafe void DestroyTableInfo(CRFTableInfo* c)
         {
             free((void*)*(int*)c);
             *(int*)c = 0;
         }
 
         // A database object holds its connection string at +0.
-        internal static unsafe void cdz(CRFDatabase* c)
+        internal static unsafe void DestroyDatabase(CRFDatabase* c)
         {
-            bjk((cf*)c);
+            FreeString((cf*)c);
         }
     }
 }

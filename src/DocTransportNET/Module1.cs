@@ -36,13 +36,13 @@ internal partial class Module1
   internal static unsafe void DestroyActivityState(
     CDTActivityState* c)
   {
-    Module1.ceg((CRFTableInfo*) c);
+    Module1.DestroyTableInfo((CRFTableInfo*) c);
   }
 
   internal static unsafe void DestroyActivitiesInfo(
     CDTActivitiesInfoType* c)
   {
-    Module1.bjk((cf*) ((int) c + 2170));
+    Module1.FreeString((cf*) ((int) c + 2170));
   }
 
   internal static unsafe void DestroyProfile(
@@ -67,12 +67,12 @@ internal partial class Module1
 
   internal static unsafe void DestroyString(cf* c)
   {
-    Module1.bjk(c);
+    Module1.FreeString(c);
   }
 
   internal static unsafe void DestroyWideString(ch* c)
   {
-    Module1.bjo(c);
+    Module1.FreeWideString(c);
   }
 
   internal static unsafe void UpdateStringLength(cf.WriteTo* c)
@@ -89,7 +89,7 @@ internal partial class Module1
   internal static unsafe void DestroyStringNode(
     std.ct* c)
   {
-    Module1.bjk((cf*) c);
+    Module1.FreeString((cf*) c);
   }
 
   internal static unsafe void InitString(
@@ -114,7 +114,7 @@ internal partial class Module1
       L = lstrlenA(p);
     else
       L = 0;
-    return Module1.bjj(c, p, L);
+    return Module1.AssignString(c, p, L);
   }
 
   internal static unsafe void DecrementCount(std.da* c)
@@ -139,7 +139,7 @@ internal partial class Module1
     {
       Module1.EraseStringTreeNodes(c, (std.dd*) *(int*) ((int) p + 8));
       p = (std.dd*) *(int*) p;
-      Module1.bjk((cf*) ((int) _Rootnode + 16));
+      Module1.FreeString((cf*) ((int) _Rootnode + 16));
       Module1.delete((void*) _Rootnode);
       _Rootnode = p;
     }
@@ -152,8 +152,8 @@ internal partial class Module1
 
   internal static unsafe void SetStringDefaults(cf* c)
   {
-    *(int*) ((int) c + 16) = Module1.vj;
-    *(int*) ((int) c + 12) = Module1.vi;
+    *(int*) ((int) c + 16) = Module1.StringCharSize;
+    *(int*) ((int) c + 12) = Module1.StringBlockSize;
   }
 
   internal static unsafe void InitWideString(
@@ -180,7 +180,7 @@ internal partial class Module1
         p = Module1.@new(_Count << 2);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (CDTDatabase**) 0;
       }
     }
@@ -196,8 +196,8 @@ internal partial class Module1
 
   internal static unsafe void SetWideStringDefaults(ch* c)
   {
-    *(int*) ((int) c + 16) = Module1.vl;
-    *(int*) ((int) c + 12) = Module1.vk;
+    *(int*) ((int) c + 16) = Module1.WideStringCharSize;
+    *(int*) ((int) c + 12) = Module1.WideStringBlockSize;
   }
 
   internal static unsafe CDTDatabase*** AllocateDatabasePointerArrays(
@@ -212,7 +212,7 @@ internal partial class Module1
         p = Module1.@new(_Count << 2);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (CDTDatabase***) 0;
       }
     }
@@ -235,18 +235,18 @@ internal partial class Module1
   {
     if (str == null)
     {
-      Module1.bjk(c);
+      Module1.FreeString(c);
       return c;
     }
     IntPtr stringAnsi = Marshal.StringToHGlobalAnsi(str);
-    Module1.bji(c, (sbyte*) stringAnsi.ToPointer());
+    Module1.AssignString(c, (sbyte*) stringAnsi.ToPointer());
     Marshal.FreeHGlobal(stringAnsi);
     return c;
   }
 
   internal static unsafe void DestroyStringTreeNode(std.cn* c, std.dd* _Newnode)
   {
-    Module1.bjk((cf*) ((int) _Newnode + 16));
+    Module1.FreeString((cf*) ((int) _Newnode + 16));
     Module1.delete((void*) _Newnode);
   }
 
@@ -272,7 +272,7 @@ internal partial class Module1
         p = Module1.@new(_Count * 12U);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std.dc*) 0;
       }
     }
@@ -291,7 +291,7 @@ internal partial class Module1
         p = Module1.@new(_Count * 40U);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std.dd*) 0;
       }
     }
@@ -310,7 +310,7 @@ internal partial class Module1
         p = Module1.@new(_Count * 24U);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std.dh*) 0;
       }
     }
@@ -327,7 +327,7 @@ internal partial class Module1
         p = Module1.@new(_Count * 40U);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std.dd*) 0;
       }
     }
@@ -344,7 +344,7 @@ internal partial class Module1
         p = Module1.@new(_Count * 24U);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std.dh*) 0;
       }
     }
@@ -754,11 +754,11 @@ internal partial class Module1
 
   internal static unsafe void FreeCallingCardTable()
   {
-    if (Module1.ya == null || WaitForSingleObject(Module1.yd, uint.MaxValue) != 0U)
+    if (Module1.g_pszCallingCards == null || WaitForSingleObject(Module1.g_hCallingCardMutex, uint.MaxValue) != 0U)
       return;
-    free((void*) Module1.ya);
-    Module1.ya = (sbyte*) 0;
-    ReleaseMutex(Module1.yd);
+    free((void*) Module1.g_pszCallingCards);
+    Module1.g_pszCallingCards = (sbyte*) 0;
+    ReleaseMutex(Module1.g_hCallingCardMutex);
   }
 
   internal static unsafe void CloseRegKey(RRegKey* c)
@@ -774,22 +774,22 @@ internal partial class Module1
 
   internal static unsafe void InitCallingCardTable()
   {
-    if (Module1.yd == null)
-      Module1.yd = CreateMutexA((_SECURITY_ATTRIBUTES*) 0, 0, (sbyte*) 0);
+    if (Module1.g_hCallingCardMutex == null)
+      Module1.g_hCallingCardMutex = CreateMutexA((_SECURITY_ATTRIBUTES*) 0, 0, (sbyte*) 0);
     Module1.ReadCallingCardTable();
   }
 
   internal static unsafe void DeinitCallingCardTable()
   {
-    if (Module1.yd != null)
+    if (Module1.g_hCallingCardMutex != null)
     {
-      CloseHandle(Module1.yd);
-      Module1.yd = (void*) 0;
+      CloseHandle(Module1.g_hCallingCardMutex);
+      Module1.g_hCallingCardMutex = (void*) 0;
     }
-    if (Module1.ya == null)
+    if (Module1.g_pszCallingCards == null)
       return;
-    free((void*) Module1.ya);
-    Module1.ya = (sbyte*) 0;
+    free((void*) Module1.g_pszCallingCards);
+    Module1.g_pszCallingCards = (sbyte*) 0;
   }
 
   internal static unsafe void UpdateWideStringLength(ch.WriteTo* c)
@@ -807,7 +807,7 @@ internal partial class Module1
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.blg((std.dz*) c, 0, 0);
+    *(int*) c = (int) Module1.CreateTreeHead((std.dz*) c, 0, 0);
     return c;
   }
 
@@ -816,7 +816,7 @@ internal partial class Module1
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.boe((std.dv*) c);
+    *(int*) c = (int) Module1.CreateListHead((std.dv*) c);
     return c;
   }
 
@@ -824,7 +824,7 @@ internal partial class Module1
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.bof((std.ei*) c);
+    *(int*) c = (int) Module1.CreateMapHead((std.ei*) c);
     return c;
   }
 
@@ -846,7 +846,7 @@ internal partial class Module1
 
   internal static unsafe void OrphanIterators(std.dt* c)
   {
-    Module1.cet((std._Container_base12*) c);
+    Module1.OrphanContainerIterators((std._Container_base12*) c);
   }
 
   internal static unsafe void DecrementCountOnly(std.da* c)
@@ -862,7 +862,7 @@ internal partial class Module1
 
   internal static unsafe void FreeContainerProxy(std.dr* c)
   {
-    Module1.cet((std._Container_base12*) c);
+    Module1.OrphanContainerIterators((std._Container_base12*) c);
     Module1.delete((void*) *(int*) c);
     *(int*) c = 0;
   }
@@ -894,7 +894,7 @@ internal partial class Module1
         p = Module1.@new(_Count << 3);
       if (p == null)
       {
-        Module1.cer();
+        Module1.ThrowOutOfMemory();
         return (std._Container_proxy*) 0;
       }
     }
@@ -920,7 +920,7 @@ internal partial class Module1
     memset((void*) ((int) c + 604), 0, 3120U);
     sbyte* pszPath = (sbyte*) ((int) c + 3724);
     GetModuleFileNameA(hModule, pszPath, 260U);
-    Module1.bom(c, pszPath);
+    Module1.ReadFileVersion(c, pszPath);
     return c;
   }
 
@@ -965,17 +965,17 @@ internal partial class Module1
 
   internal static unsafe void DestroyDestinationGroups(CDestinationGroups* c)
   {
-    Module1.ceg((CRFTableInfo*) c);
+    Module1.DestroyTableInfo((CRFTableInfo*) c);
   }
 
   internal static unsafe void DestroyDestinations(CDestinations* c)
   {
-    Module1.ceg((CRFTableInfo*) c);
+    Module1.DestroyTableInfo((CRFTableInfo*) c);
   }
 
   internal static unsafe void* DeleteDatabase(CRFDatabase* c, uint flags)
   {
-    Module1.cdz(c);
+    Module1.DestroyDatabase(c);
     if (((int) flags & 1) != 0)
       Module1.delete((void*) c);
     return (void*) c;
@@ -986,7 +986,7 @@ internal partial class Module1
     CRFDatabase* c = (CRFDatabase*) *(int*) pdb;
     if (c != null)
     {
-      Module1.cdz(c);
+      Module1.DestroyDatabase(c);
       Module1.delete((void*) c);
     }
     *(int*) pdb = 0;
@@ -995,12 +995,12 @@ internal partial class Module1
 
   internal static unsafe void DestroyMultiTableInfo(CRFMultiTableInfo* c)
   {
-    Module1.ceg((CRFTableInfo*) c);
+    Module1.DestroyTableInfo((CRFTableInfo*) c);
   }
 
   internal static unsafe void DestroyDialingRules(CDTDialingRules* c)
   {
-    Module1.ceg((CRFTableInfo*) c);
+    Module1.DestroyTableInfo((CRFTableInfo*) c);
   }
 
   internal static unsafe sbyte* RF_STRCAT(
@@ -1086,9 +1086,9 @@ internal partial class Module1
 
   internal static int GetCachedState()
   {
-    if (Module1.aqx == uint.MaxValue)
-      Module1.aqx = (uint) Module1.bqs();
-    return (int) Module1.aqx != 0 ? 1 : 0;
+    if (Module1.g_ulCachedState == uint.MaxValue)
+      Module1.g_ulCachedState = (uint) Module1.ReadState();
+    return (int) Module1.g_ulCachedState != 0 ? 1 : 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -1097,7 +1097,7 @@ internal partial class Module1
     if (Module1.GetCachedState() == 0)
       return false;
     int num;
-    if ((int) Module1.bqr() == 0)
+    if ((int) Module1.ReadStateActive() == 0)
       num = 0;
     else
       num = 1;

@@ -79,11 +79,11 @@ namespace DocTransportNET
         internal static unsafe bool SuspendSending()
         {
             bool result = false;
-            // The event at yw is signaled while sending is allowed. Returns true only when the
+            // The event at g_hSendingEvent is signaled while sending is allowed. Returns true only when the
             // state actually changed.
             if (!IsSendingSuspended())
             {
-                _ = ResetEvent(yw);
+                _ = ResetEvent(g_hSendingEvent);
                 result = true;
             }
             return result;
@@ -95,7 +95,7 @@ namespace DocTransportNET
             bool result = false;
             if (IsSendingSuspended())
             {
-                _ = SetEvent(yw);
+                _ = SetEvent(g_hSendingEvent);
                 result = true;
             }
             return result;
@@ -106,7 +106,7 @@ namespace DocTransportNET
         {
             // A zero timeout polls without blocking. A result other than WAIT_OBJECT_0 means the
             // event is reset, i.e. sending is suspended.
-            return WaitForSingleObject(yw, 0U) != 0;
+            return WaitForSingleObject(g_hSendingEvent, 0U) != 0;
         }
 
         internal static unsafe RFTimeSpan* InitTimeSpanFromMinutes(RFTimeSpan* c, double minutes)
@@ -387,8 +387,8 @@ namespace DocTransportNET
 
         internal static void ReportAndFreeAll()
         {
-            cag();
-            cah();
+            ReportQueuedItems();
+            FreeQueuedItems();
         }
     }
 }

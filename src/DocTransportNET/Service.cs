@@ -8,13 +8,13 @@ namespace DocTransportNET
     internal partial class Module1
     {
         internal static unsafe void* hEventDone;
-        internal static unsafe void* yw;
+        internal static unsafe void* g_hSendingEvent;
         internal static unsafe listElement* g_pVMNotifyQueue;
         internal static unsafe listElement* g_pSendQueue;
         internal static unsafe SendQueue* g_qSend;
-        internal static unsafe sbyte* ya;
-        internal static unsafe void* yd;
-        internal static uint aqx = uint.MaxValue;
+        internal static unsafe sbyte* g_pszCallingCards;
+        internal static unsafe void* g_hCallingCardMutex;
+        internal static uint g_ulCachedState = uint.MaxValue;
         internal static short g_NumOEMFoIPChannels;
 
         internal static unsafe int Main()
@@ -40,7 +40,7 @@ namespace DocTransportNET
         internal static unsafe void InitService()
         {
             hEventDone = CreateEventA(null, 1, 0, null);
-            yw = CreateEventA(null, 1, 1, null);
+            g_hSendingEvent = CreateEventA(null, 1, 1, null);
             g_pVMNotifyQueue = (listElement*)calloc(1U, 24U);
             *(int*)((int)g_pVMNotifyQueue + 20) = (int)CreateMutexA(null, 0, null);
             g_pSendQueue = (listElement*)calloc(1U, 24U);
@@ -86,10 +86,10 @@ namespace DocTransportNET
 
         internal static unsafe void ReadCallingCardTable()
         {
-            if (WaitForSingleObject(yd, uint.MaxValue) != 0U)
+            if (WaitForSingleObject(g_hCallingCardMutex, uint.MaxValue) != 0U)
                 return;
-            free(ya);
-            ya = null;
+            free(g_pszCallingCards);
+            g_pszCallingCards = null;
             HKEY__* hKey;
             uint dwLen = 0;
             fixed (byte* pszKey = "Software\\DocTransportNET\0"u8, pszName = "CallingCards\0"u8)
@@ -98,17 +98,17 @@ namespace DocTransportNET
                 {
                     if (RegQueryValueExA(hKey, (sbyte*)pszName, null, null, null, &dwLen) == 0)
                     {
-                        ya = (sbyte*)calloc(1U, dwLen + 1U);
-                        RegQueryValueExA(hKey, (sbyte*)pszName, null, null, (byte*)ya, &dwLen);
+                        g_pszCallingCards = (sbyte*)calloc(1U, dwLen + 1U);
+                        RegQueryValueExA(hKey, (sbyte*)pszName, null, null, (byte*)g_pszCallingCards, &dwLen);
                     }
                     RegCloseKey(hKey);
                 }
             }
-            ReleaseMutex(yd);
+            ReleaseMutex(g_hCallingCardMutex);
         }
 
         // The file's version: its numbers at +588..+594, and its version string in the block at +596.
-        internal static unsafe void bom(CFileVersion* c, sbyte* pszPath)
+        internal static unsafe void ReadFileVersion(CFileVersion* c, sbyte* pszPath)
         {
             FileVersionInfo info = FileVersionInfo.GetVersionInfo(new string(pszPath));
             *(short*)((int)c + 588) = (short)info.FileMajorPart;
@@ -122,8 +122,8 @@ namespace DocTransportNET
             *(int*)((int)c + 600) = version.Length;
         }
 
-        // The setting that GetCachedState reads once; bqr reads it again each time.
-        internal static unsafe int bqs()
+        // The setting that GetCachedState reads once; ReadStateActive reads it again each time.
+        internal static unsafe int ReadState()
         {
             uint dwValue = 0;
             fixed (byte* pszPath = "Software\\DocTransportNET\\State\0"u8)
@@ -131,9 +131,9 @@ namespace DocTransportNET
             return (int)dwValue;
         }
 
-        internal static byte bqr()
+        internal static byte ReadStateActive()
         {
-            return (byte)(bqs() != 0 ? 1 : 0);
+            return (byte)(ReadState() != 0 ? 1 : 0);
         }
 
         internal static unsafe int _atexit_m(delegate*<void> func)
@@ -144,7 +144,7 @@ namespace DocTransportNET
         }
 
         // Reports each item that the module's queues still hold.
-        internal static unsafe void cag()
+        internal static unsafe void ReportQueuedItems()
         {
             foreach (listElement* list in new[] { g_pVMNotifyQueue, g_pSendQueue })
             {
@@ -156,7 +156,7 @@ namespace DocTransportNET
             }
         }
 
-        internal static unsafe void cah()
+        internal static unsafe void FreeQueuedItems()
         {
             foreach (listElement* list in new[] { g_pVMNotifyQueue, g_pSendQueue })
             {
