@@ -9,13 +9,13 @@ namespace DocTransportNET.Tests
         [Fact]
         public void StringsHoldTheirTextAndLength()
         {
-            cf* c = Module1.ConstructString((cf*)Module1.@new(20U), "Hello");
+            AnsiString* c = Module1.ConstructString((AnsiString*)Module1.@new(20U), "Hello");
             Assert.Equal("Hello", S((void*)*(int*)c));
             Assert.Equal(5, *(int*)((int)c + 4));
             Assert.True(Module1.StringStartsWith(c, A("HEL"), false));
             Assert.False(Module1.StringStartsWith(c, A("HEL"), true));
 
-            cf* d = Module1.ConstructString((cf*)Module1.@new(20U));
+            AnsiString* d = Module1.ConstructString((AnsiString*)Module1.@new(20U));
             Module1.CopyString(d, c);
             Module1.AssignString(c, new string('x', 40));
             Assert.Equal(40, *(int*)((int)c + 4));
@@ -26,7 +26,7 @@ namespace DocTransportNET.Tests
             int* writeTo = (int*)Module1.@new(4U);
             *writeTo = (int)d;
             *(sbyte*)(*(int*)d + 2) = 0;
-            Module1.UpdateStringLength((cf.WriteTo*)writeTo);
+            Module1.UpdateStringLength((AnsiString.WriteTo*)writeTo);
             Assert.Equal(2, *(int*)((int)d + 4));
 
             Module1.DestroyString(c);
@@ -39,18 +39,18 @@ namespace DocTransportNET.Tests
             Assert.Equal("C:\\fax\\out\\", S(path));
             Module1.RF_STRCAT(path, A(new string('z', 20)), 16);
             Assert.Equal(0, path[16]);
-            Assert.Equal(255, S(Module1.CopyString256((a.ed*)Module1.@new(256U), A(new string('y', 300)))).Length);
+            Assert.Equal(255, S(Module1.CopyString256((Chars256*)Module1.@new(256U), A(new string('y', 300)))).Length);
         }
 
         [Fact]
         public void ContainersAreMadeAndEmptiedOnTheHeap()
         {
-            int tree = *(int*)Module1.InitStringTree((ck*)Module1.@new(8U));
+            int tree = *(int*)Module1.InitStringTree((StringSet*)Module1.@new(8U));
             Assert.Equal(tree, *(int*)(tree + 4));
             Assert.Equal(1, *(sbyte*)(tree + 13));
-            int list = *(int*)Module1.InitList((cm*)Module1.@new(8U));
+            int list = *(int*)Module1.InitList((List*)Module1.@new(8U));
             Assert.Equal(list, *(int*)list);
-            int map = *(int*)Module1.InitMap((cp*)Module1.@new(8U));
+            int map = *(int*)Module1.InitMap((Map*)Module1.@new(8U));
             Assert.Equal(map, *(int*)(map + 8));
 
             // A container whose proxy lists two iterators.
@@ -62,12 +62,12 @@ namespace DocTransportNET.Tests
             first[1] = (int)second;
             int* container = (int*)Module1.@new(4U);
             *container = (int)proxy;
-            Module1.OrphanIterators((dt*)container);
+            Module1.OrphanIterators((IteratorOwner*)container);
             Assert.Equal(0, first[0] | second[0] | proxy[1]);
-            Module1.FreeContainerProxy((dr*)container);
+            Module1.FreeContainerProxy((ProxyOwner*)container);
             Assert.Equal(0, *container);
 
-            CRFDatabase* db = (CRFDatabase*)Module1.ConstructString((cf*)Module1.@new(20U), "fax database");
+            CRFDatabase* db = (CRFDatabase*)Module1.ConstructString((AnsiString*)Module1.@new(20U), "fax database");
             Module1.DeleteDatabase(db, 0U);
             Assert.Equal(0, *(int*)db);
             int* pdb = (int*)Module1.@new(4U);

@@ -25,7 +25,7 @@ namespace DocTransportNET
             throw new OutOfMemoryException();
         }
 
-        internal static unsafe void FreeString(cf* c)
+        internal static unsafe void FreeString(AnsiString* c)
         {
             free((void*)*(int*)c);
             *(int*)c = 0;
@@ -33,18 +33,18 @@ namespace DocTransportNET
             *(int*)((int)c + 8) = 0;
         }
 
-        internal static unsafe void FreeWideString(ch* c)
+        internal static unsafe void FreeWideString(WideString* c)
         {
-            FreeString((cf*)c);
+            FreeString((AnsiString*)c);
         }
 
-        internal static unsafe cf* AssignString(cf* c, sbyte* psz)
+        internal static unsafe AnsiString* AssignString(AnsiString* c, sbyte* psz)
         {
             return AssignString(c, psz, lstrlenA(psz));
         }
 
         // The buffer is reused while it holds L characters and a terminator; p may point into it.
-        internal static unsafe cf* AssignString(cf* c, sbyte* p, int L)
+        internal static unsafe AnsiString* AssignString(AnsiString* c, sbyte* p, int L)
         {
             int block = *(int*)((int)c + 12);
             int size = ((L + 1) * *(int*)((int)c + 16) + block - 1) / block * block;
@@ -67,9 +67,9 @@ namespace DocTransportNET
         }
 
         // The head node of a tree: its left, parent and right links point at itself, and it is nil.
-        internal static unsafe std.dd* CreateTreeHead(std.dz* c, int _Larg, int _Rarg)
+        internal static unsafe std.TreeNode* CreateTreeHead(std.TreeBase* c, int _Larg, int _Rarg)
         {
-            std.dd* p = AllocateTreeNodes(1U, null);
+            std.TreeNode* p = AllocateTreeNodes(1U, null);
             *(int*)p = (int)p;
             *(int*)((int)p + 4) = (int)p;
             *(int*)((int)p + 8) = (int)p;
@@ -78,17 +78,17 @@ namespace DocTransportNET
             return p;
         }
 
-        internal static unsafe std.dc* CreateListHead(std.dv* c)
+        internal static unsafe std.ListNode* CreateListHead(std.ListBase* c)
         {
-            std.dc* p = AllocateListNodes((std.ea*)c, 1U);
+            std.ListNode* p = AllocateListNodes((std.ListNodeAllocator*)c, 1U);
             *(int*)p = (int)p;
             *(int*)((int)p + 4) = (int)p;
             return p;
         }
 
-        internal static unsafe std.dh* CreateMapHead(std.ei* c)
+        internal static unsafe std.MapNode* CreateMapHead(std.MapBase* c)
         {
-            std.dh* p = AllocateMapNodes(1U, null);
+            std.MapNode* p = AllocateMapNodes(1U, null);
             *(int*)p = (int)p;
             *(int*)((int)p + 4) = (int)p;
             *(int*)((int)p + 8) = (int)p;
@@ -116,7 +116,7 @@ namespace DocTransportNET
         // A database object holds its connection string at +0.
         internal static unsafe void DestroyDatabase(CRFDatabase* c)
         {
-            FreeString((cf*)c);
+            FreeString((AnsiString*)c);
         }
     }
 }

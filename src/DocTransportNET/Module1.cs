@@ -42,7 +42,7 @@ internal partial class Module1
   internal static unsafe void DestroyActivitiesInfo(
     CDTActivitiesInfoType* c)
   {
-    Module1.FreeString((cf*) ((int) c + 2170));
+    Module1.FreeString((AnsiString*) ((int) c + 2170));
   }
 
   internal static unsafe void DestroyProfile(
@@ -50,14 +50,14 @@ internal partial class Module1
   {
   }
 
-  internal static unsafe cf* ConstructString(cf* c)
+  internal static unsafe AnsiString* ConstructString(AnsiString* c)
   {
     Module1.InitString(c, true);
     return c;
   }
 
-  internal static unsafe cf* ConstructString(
-    cf* c,
+  internal static unsafe AnsiString* ConstructString(
+    AnsiString* c,
     string rhs)
   {
     Module1.InitString(c, true);
@@ -65,17 +65,17 @@ internal partial class Module1
     return c;
   }
 
-  internal static unsafe void DestroyString(cf* c)
+  internal static unsafe void DestroyString(AnsiString* c)
   {
     Module1.FreeString(c);
   }
 
-  internal static unsafe void DestroyWideString(ch* c)
+  internal static unsafe void DestroyWideString(WideString* c)
   {
     Module1.FreeWideString(c);
   }
 
-  internal static unsafe void UpdateStringLength(cf.WriteTo* c)
+  internal static unsafe void UpdateStringLength(AnsiString.WriteTo* c)
   {
     int num;
     sbyte* src1 = (sbyte*) *(int*) *(int*) c;
@@ -87,13 +87,13 @@ internal partial class Module1
   }
 
   internal static unsafe void DestroyStringNode(
-    std.ct* c)
+    std.StringNode* c)
   {
-    Module1.FreeString((cf*) c);
+    Module1.FreeString((AnsiString*) c);
   }
 
   internal static unsafe void InitString(
-    cf* c,
+    AnsiString* c,
     [MarshalAs(UnmanagedType.U1)] bool bFirst)
   {
     *(int*) c = 0;
@@ -104,9 +104,9 @@ internal partial class Module1
     Module1.SetStringDefaults(c);
   }
 
-  internal static unsafe cf* CopyString(
-    cf* c,
-    cf* rhs)
+  internal static unsafe AnsiString* CopyString(
+    AnsiString* c,
+    AnsiString* rhs)
   {
     sbyte* p = (sbyte*) *(int*) rhs;
     int L;
@@ -117,7 +117,7 @@ internal partial class Module1
     return Module1.AssignString(c, p, L);
   }
 
-  internal static unsafe void DecrementCount(std.da* c)
+  internal static unsafe void DecrementCount(std.Deque* c)
   {
     int num = *(int*) ((int) c + 16);
     if (num == 0)
@@ -130,34 +130,34 @@ internal partial class Module1
       *(int*) ((int) c + 12) = *(int*) ((int) c + 12) + 1;
   }
 
-  internal static unsafe void EraseStringTreeNodes(std.cn* c, std.dd* _Rootnode)
+  internal static unsafe void EraseStringTreeNodes(std.StringTree* c, std.TreeNode* _Rootnode)
   {
-    std.dd* p = _Rootnode;
+    std.TreeNode* p = _Rootnode;
     if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
       return;
     do
     {
-      Module1.EraseStringTreeNodes(c, (std.dd*) *(int*) ((int) p + 8));
-      p = (std.dd*) *(int*) p;
-      Module1.FreeString((cf*) ((int) _Rootnode + 16));
+      Module1.EraseStringTreeNodes(c, (std.TreeNode*) *(int*) ((int) p + 8));
+      p = (std.TreeNode*) *(int*) p;
+      Module1.FreeString((AnsiString*) ((int) _Rootnode + 16));
       Module1.delete((void*) _Rootnode);
       _Rootnode = p;
     }
     while (*(sbyte*) ((int) p + 13) == (sbyte) 0);
   }
 
-  internal static unsafe void DestroyTreeValue(std.dp* c)
+  internal static unsafe void DestroyTreeValue(std.TreeValue* c)
   {
   }
 
-  internal static unsafe void SetStringDefaults(cf* c)
+  internal static unsafe void SetStringDefaults(AnsiString* c)
   {
     *(int*) ((int) c + 16) = Module1.StringCharSize;
     *(int*) ((int) c + 12) = Module1.StringBlockSize;
   }
 
   internal static unsafe void InitWideString(
-    ch* c,
+    WideString* c,
     [MarshalAs(UnmanagedType.U1)] bool bFirst)
   {
     *(int*) c = 0;
@@ -169,7 +169,7 @@ internal partial class Module1
   }
 
   internal static unsafe CDTDatabase** AllocateDatabasePointers(
-    std.ds* c,
+    std.DatabasePointerAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;
@@ -188,20 +188,20 @@ internal partial class Module1
   }
 
   internal static unsafe void FreeListNode(
-    std.du* c,
-    std.dc* _Pnode)
+    std.ListStorage* c,
+    std.ListNode* _Pnode)
   {
     Module1.delete((void*) _Pnode);
   }
 
-  internal static unsafe void SetWideStringDefaults(ch* c)
+  internal static unsafe void SetWideStringDefaults(WideString* c)
   {
     *(int*) ((int) c + 16) = Module1.WideStringCharSize;
     *(int*) ((int) c + 12) = Module1.WideStringBlockSize;
   }
 
   internal static unsafe CDTDatabase*** AllocateDatabasePointerArrays(
-    std.dy* c,
+    std.DatabasePointerArrayAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;
@@ -229,8 +229,8 @@ internal partial class Module1
     return (char*) calloc(2U, (uint) lChars);
   }
 
-  internal static unsafe cf* AssignString(
-    cf* c,
+  internal static unsafe AnsiString* AssignString(
+    AnsiString* c,
     string str)
   {
     if (str == null)
@@ -244,24 +244,24 @@ internal partial class Module1
     return c;
   }
 
-  internal static unsafe void DestroyStringTreeNode(std.cn* c, std.dd* _Newnode)
+  internal static unsafe void DestroyStringTreeNode(std.StringTree* c, std.TreeNode* _Newnode)
   {
-    Module1.FreeString((cf*) ((int) _Newnode + 16));
+    Module1.FreeString((AnsiString*) ((int) _Newnode + 16));
     Module1.delete((void*) _Newnode);
   }
 
-  internal static unsafe void FreeTreeNode(std.eg* c, std.dd* _Pnode)
+  internal static unsafe void FreeTreeNode(std.TreeNodeOwner* c, std.TreeNode* _Pnode)
   {
     Module1.delete((void*) _Pnode);
   }
 
-  internal static unsafe void FreeMapNode(std.eh* c, std.dh* _Pnode)
+  internal static unsafe void FreeMapNode(std.MapNodeOwner* c, std.MapNode* _Pnode)
   {
     Module1.delete((void*) _Pnode);
   }
 
-  internal static unsafe std.dc* AllocateListNodes(
-    std.ea* c,
+  internal static unsafe std.ListNode* AllocateListNodes(
+    std.ListNodeAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;
@@ -273,14 +273,14 @@ internal partial class Module1
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.dc*) 0;
+        return (std.ListNode*) 0;
       }
     }
-    return (std.dc*) p;
+    return (std.ListNode*) p;
   }
 
-  internal static unsafe std.dd* AllocateTreeNodes(
-    std.dw* c,
+  internal static unsafe std.TreeNode* AllocateTreeNodes(
+    std.TreeNodeAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;
@@ -292,14 +292,14 @@ internal partial class Module1
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.dd*) 0;
+        return (std.TreeNode*) 0;
       }
     }
-    return (std.dd*) p;
+    return (std.TreeNode*) p;
   }
 
-  internal static unsafe std.dh* AllocateMapNodes(
-    std.ej* c,
+  internal static unsafe std.MapNode* AllocateMapNodes(
+    std.MapNodeAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;
@@ -311,13 +311,13 @@ internal partial class Module1
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.dh*) 0;
+        return (std.MapNode*) 0;
       }
     }
-    return (std.dh*) p;
+    return (std.MapNode*) p;
   }
 
-  internal static unsafe std.dd* AllocateTreeNodes(uint _Count, std.dd* _Hint)
+  internal static unsafe std.TreeNode* AllocateTreeNodes(uint _Count, std.TreeNode* _Hint)
   {
     void* p = (void*) 0;
     if ((int) _Count != 0)
@@ -328,13 +328,13 @@ internal partial class Module1
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.dd*) 0;
+        return (std.TreeNode*) 0;
       }
     }
-    return (std.dd*) p;
+    return (std.TreeNode*) p;
   }
 
-  internal static unsafe std.dh* AllocateMapNodes(uint _Count, std.dh* _Hint)
+  internal static unsafe std.MapNode* AllocateMapNodes(uint _Count, std.MapNode* _Hint)
   {
     void* p = (void*) 0;
     if ((int) _Count != 0)
@@ -345,10 +345,10 @@ internal partial class Module1
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.dh*) 0;
+        return (std.MapNode*) 0;
       }
     }
-    return (std.dh*) p;
+    return (std.MapNode*) p;
   }
 
   internal static unsafe void ReadBoardDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
@@ -792,7 +792,7 @@ internal partial class Module1
     Module1.g_pszCallingCards = (sbyte*) 0;
   }
 
-  internal static unsafe void UpdateWideStringLength(ch.WriteTo* c)
+  internal static unsafe void UpdateWideStringLength(WideString.WriteTo* c)
   {
     int num;
     char* src1 = (char*) *(int*) *(int*) c;
@@ -803,53 +803,53 @@ internal partial class Module1
     *(int*) ((int) *(int*) c + 4) = num;
   }
 
-  internal static unsafe std.ck* InitStringTree(std.ck* c)
+  internal static unsafe std.StringSet* InitStringTree(std.StringSet* c)
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.CreateTreeHead((std.dz*) c, 0, 0);
+    *(int*) c = (int) Module1.CreateTreeHead((std.TreeBase*) c, 0, 0);
     return c;
   }
 
-  internal static unsafe std.cm* InitList(
-    std.cm* c)
+  internal static unsafe std.List* InitList(
+    std.List* c)
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.CreateListHead((std.dv*) c);
+    *(int*) c = (int) Module1.CreateListHead((std.ListBase*) c);
     return c;
   }
 
-  internal static unsafe std.cp* InitMap(std.cp* c)
+  internal static unsafe std.Map* InitMap(std.Map* c)
   {
     *(int*) c = 0;
     *(int*) ((int) c + 4) = 0;
-    *(int*) c = (int) Module1.CreateMapHead((std.ei*) c);
+    *(int*) c = (int) Module1.CreateMapHead((std.MapBase*) c);
     return c;
   }
 
-  internal static unsafe void FreeListHead(std.du* c)
+  internal static unsafe void FreeListHead(std.ListStorage* c)
   {
     Module1.delete((void*) *(int*) c);
   }
 
-  internal static unsafe void FreeTreeHead(std.de* c)
+  internal static unsafe void FreeTreeHead(std.TreeStorage* c)
   {
     Module1.delete((void*) *(int*) c);
   }
 
   internal static unsafe void FreeMapHead(
-    std.di* c)
+    std.MapStorage* c)
   {
     Module1.delete((void*) *(int*) c);
   }
 
-  internal static unsafe void OrphanIterators(std.dt* c)
+  internal static unsafe void OrphanIterators(std.IteratorOwner* c)
   {
     Module1.OrphanContainerIterators((std._Container_base12*) c);
   }
 
-  internal static unsafe void DecrementCountOnly(std.da* c)
+  internal static unsafe void DecrementCountOnly(std.Deque* c)
   {
     int num = *(int*) ((int) c + 16);
     if (num == 0)
@@ -860,22 +860,22 @@ internal partial class Module1
       *(int*) ((int) c + 12) = 0;
   }
 
-  internal static unsafe void FreeContainerProxy(std.dr* c)
+  internal static unsafe void FreeContainerProxy(std.ProxyOwner* c)
   {
     Module1.OrphanContainerIterators((std._Container_base12*) c);
     Module1.delete((void*) *(int*) c);
     *(int*) c = 0;
   }
 
-  internal static unsafe void EraseMapNodes(std.df* c, std.dh* _Rootnode)
+  internal static unsafe void EraseMapNodes(std.MapTree* c, std.MapNode* _Rootnode)
   {
-    std.dh* p = _Rootnode;
+    std.MapNode* p = _Rootnode;
     if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
       return;
     do
     {
-      Module1.EraseMapNodes(c, (std.dh*) *(int*) ((int) p + 8));
-      p = (std.dh*) *(int*) p;
+      Module1.EraseMapNodes(c, (std.MapNode*) *(int*) ((int) p + 8));
+      p = (std.MapNode*) *(int*) p;
       Module1.delete((void*) _Rootnode);
       _Rootnode = p;
     }
@@ -883,7 +883,7 @@ internal partial class Module1
   }
 
   internal static unsafe std._Container_proxy* AllocateContainerProxies(
-    std.ic* c,
+    std.ContainerProxyAllocator* c,
     uint _Count)
   {
     void* p = (void*) 0;

@@ -36,7 +36,7 @@ namespace DocTransportNET
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool StringStartsWith([In] cf* c, [In] sbyte* pszStr, [MarshalAs(UnmanagedType.U1)] bool bCaseSensitive)
+        internal static unsafe bool StringStartsWith([In] AnsiString* c, [In] sbyte* pszStr, [MarshalAs(UnmanagedType.U1)] bool bCaseSensitive)
         {
             // A string whose first word is zero, or a null prefix, never matches.
             if (*(int*)c == 0 || pszStr == null)
@@ -370,7 +370,7 @@ namespace DocTransportNET
             return 0;
         }
 
-        internal static unsafe sbyte* CopyString256(a.ed* szDst, [In] sbyte* pszSrc)
+        internal static unsafe sbyte* CopyString256(Chars256* szDst, [In] sbyte* pszSrc)
         {
             // A count of uint.MaxValue asks strncpy_s to truncate to fit, so at most 255
             // characters plus a terminator are stored.
@@ -378,7 +378,7 @@ namespace DocTransportNET
             return (sbyte*)szDst;
         }
 
-        internal static unsafe sbyte* CopyString350(a.mr* szDst, [In] sbyte* pszSrc)
+        internal static unsafe sbyte* CopyString350(Chars350* szDst, [In] sbyte* pszSrc)
         {
             // Same truncating copy, bounded to 349 characters plus a terminator.
             _ = strncpy_s((sbyte*)szDst, 350U, pszSrc, uint.MaxValue);

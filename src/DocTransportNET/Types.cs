@@ -1,8 +1,8 @@
 // The records the module reaches by offset: declared empty, as the code never names a field.
 namespace DocTransportNET
 {
-    internal struct cf { internal struct WriteTo { } }
-    internal struct ch { internal struct WriteTo { } }
+    internal struct AnsiString { internal struct WriteTo { } }
+    internal struct WideString { internal struct WriteTo { } }
     internal struct CDTDialingRules { internal struct INFOTYPE { } }
     internal struct _send_info { }
     internal struct listElement { }
@@ -44,6 +44,8 @@ namespace DocTransportNET
     internal struct CRFDatabase { }
     internal struct CRFMultiTableInfo { }
     internal struct _SECURITY_ATTRIBUTES { }
+    internal struct Chars256 { }
+    internal struct Chars350 { }
 }
 
 namespace DocTransportNET.ATL
@@ -51,42 +53,36 @@ namespace DocTransportNET.ATL
     internal struct CRegKey { }
 }
 
-namespace DocTransportNET.a
-{
-    internal struct ed { }
-    internal struct mr { }
-}
-
 namespace DocTransportNET.std
 {
     internal struct _Container_base12 { }
     internal struct _Container_proxy { }
     internal struct _Iterator_base12 { }
-    internal struct ck { }
-    internal struct cm { }
-    internal struct cn { }
-    internal struct cp { }
-    internal struct ct { }
-    internal struct da { }
-    internal struct dc { }
-    internal struct dd { }
-    internal struct de { }
-    internal struct df { }
-    internal struct dh { }
-    internal struct di { }
-    internal struct dp { }
-    internal struct dr { }
-    internal struct ds { }
-    internal struct dt { }
-    internal struct du { }
-    internal struct dv { }
-    internal struct dw { }
-    internal struct dy { }
-    internal struct dz { }
-    internal struct ea { }
-    internal struct eg { }
-    internal struct eh { }
-    internal struct ei { }
-    internal struct ej { }
-    internal struct ic { }
+    internal struct StringSet { }
+    internal struct List { }
+    internal struct StringTree { }
+    internal struct Map { }
+    internal struct StringNode { }
+    internal struct Deque { }
+    internal struct ListNode { }
+    internal struct TreeNode { }
+    internal struct TreeStorage { }
+    internal struct MapTree { }
+    internal struct MapNode { }
+    internal struct MapStorage { }
+    internal struct TreeValue { }
+    internal struct ProxyOwner { }
+    internal struct DatabasePointerAllocator { }
+    internal struct IteratorOwner { }
+    internal struct ListStorage { }
+    internal struct ListBase { }
+    internal struct TreeNodeAllocator { }
+    internal struct DatabasePointerArrayAllocator { }
+    internal struct TreeBase { }
+    internal struct ListNodeAllocator { }
+    internal struct TreeNodeOwner { }
+    internal struct MapNodeOwner { }
+    internal struct MapBase { }
+    internal struct MapNodeAllocator { }
+    internal struct ContainerProxyAllocator { }
 }
