@@ -78,9 +78,9 @@ internal partial class Module1
   internal static unsafe void UpdateStringLength(AnsiString.WriteTo* c)
   {
     int num;
-    sbyte* src1 = (sbyte*) *(int*) *(int*) c;
-    if (src1 != null)
-      num = lstrlenA(src1);
+    sbyte* psz = (sbyte*) *(int*) *(int*) c;
+    if (psz != null)
+      num = lstrlenA(psz);
     else
       num = 0;
     *(int*) ((int) *(int*) c + 4) = num;
@@ -353,30 +353,30 @@ internal partial class Module1
 
   internal static unsafe void ReadBoardDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
   {
-    brpcdata* offset = (brpcdata*) (*(int*) ((int) pStubMsg + 80) - 4);
-    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
-    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+    brpcdata* pData = (brpcdata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) pData;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) pData + 2);
   }
 
   internal static unsafe void ReadCmdDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
   {
-    cmddata* offset = (cmddata*) (*(int*) ((int) pStubMsg + 80) - 4);
-    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
-    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+    cmddata* pData = (cmddata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) pData;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) pData + 2);
   }
 
   internal static unsafe void ReadRuleDataConformance(_MIDL_STUB_MESSAGE* pStubMsg)
   {
-    ruledata* offset = (ruledata*) (*(int*) ((int) pStubMsg + 80) - 4);
-    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
-    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+    ruledata* pData = (ruledata*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) pData;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) pData + 2);
   }
 
   internal static unsafe void ReadTableInfoConformance(_MIDL_STUB_MESSAGE* pStubMsg)
   {
-    tagRPCDestinationTableInfo* offset = (tagRPCDestinationTableInfo*) (*(int*) ((int) pStubMsg + 80) - 4);
-    *(int*) ((int) pStubMsg + 64) = (int) *(short*) offset;
-    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) offset + 2);
+    tagRPCDestinationTableInfo* pData = (tagRPCDestinationTableInfo*) (*(int*) ((int) pStubMsg + 80) - 4);
+    *(int*) ((int) pStubMsg + 64) = (int) *(short*) pData;
+    *(int*) ((int) pStubMsg + 60) = (int) *(short*) ((int) pData + 2);
   }
 
   internal static unsafe uint RemoteBoardRead(void* rpc_handle, void* phContext, uint ulLength, byte* inBuf)
@@ -405,10 +405,10 @@ internal partial class Module1
 
   internal static unsafe uint RemoteBoardFindClose(void* rpc_handle, void** pphContext)
   {
-    FIND_CONTEXT_TYPE* voidPtr = (FIND_CONTEXT_TYPE*) *(int*) pphContext;
-    if (voidPtr != null)
+    FIND_CONTEXT_TYPE* pContext = (FIND_CONTEXT_TYPE*) *(int*) pphContext;
+    if (pContext != null)
     {
-      FindClose((void*) *(int*) ((int) voidPtr + 4));
+      FindClose((void*) *(int*) ((int) pContext + 4));
       MIDL_user_free((void*) *(int*) pphContext);
       *(int*) pphContext = 0;
     }
@@ -417,15 +417,15 @@ internal partial class Module1
 
   internal static unsafe uint RemoteBoardClose(void* rpc_handle, void** pphContext)
   {
-    uint num = 0;
-    FILE_CONTEXT_TYPE* voidPtr = (FILE_CONTEXT_TYPE*) *(int*) pphContext;
-    if (voidPtr != null && fclose((_iobuf*) *(int*) ((int) voidPtr + 4)) == 0)
+    uint result = 0;
+    FILE_CONTEXT_TYPE* pContext = (FILE_CONTEXT_TYPE*) *(int*) pphContext;
+    if (pContext != null && fclose((_iobuf*) *(int*) ((int) pContext + 4)) == 0)
     {
       MIDL_user_free((void*) *(int*) pphContext);
       *(int*) pphContext = 0;
-      num = 1U;
+      result = 1U;
     }
-    return num;
+    return result;
   }
 
   internal static unsafe uint RemoteBoardChkXmitByGuid(
@@ -485,12 +485,12 @@ internal partial class Module1
       return connection;
     *(short*) ((int) pData + 2) = (short) 0;
     *(short*) pData = (short) 0;
-    int num1 = *(int*) ((int) phContext + 4);
-    if (num1 >= *(int*) ((int) phContext + 8) - 1)
+    int i = *(int*) ((int) phContext + 4);
+    if (i >= *(int*) ((int) phContext + 8) - 1)
       return 1;
-    int num2 = num1 + 1;
-    *(int*) ((int) phContext + 4) = num2;
-    LCRGetRule(num2, (LCRROUTEENTRY*) ((int) pData + 4));
+    int next = i + 1;
+    *(int*) ((int) phContext + 4) = next;
+    LCRGetRule(next, (LCRROUTEENTRY*) ((int) pData + 4));
     *(short*) ((int) pData + 2) = (short) 1024;
     return 0;
   }
@@ -544,32 +544,32 @@ internal partial class Module1
     byte* pszReason,
     uint* pulTimeToRestore)
   {
-    uint num = 0;
+    uint result = 0;
     if (lMode == 0)
     {
-      DOWNSRV_CONTEXT_TYPE* voidPtr = (DOWNSRV_CONTEXT_TYPE*) Module1.MIDL_user_allocate(16U);
-      *(int*) voidPtr = 6;
-      Module1.GetDownServerList((DOWNSRVREASON**) ((int) voidPtr + 4), (int*) ((int) voidPtr + 8));
-      if (*(int*) ((int) voidPtr + 8) == 0)
+      DOWNSRV_CONTEXT_TYPE* pContext = (DOWNSRV_CONTEXT_TYPE*) Module1.MIDL_user_allocate(16U);
+      *(int*) pContext = 6;
+      Module1.GetDownServerList((DOWNSRVREASON**) ((int) pContext + 4), (int*) ((int) pContext + 8));
+      if (*(int*) ((int) pContext + 8) == 0)
       {
-        Module1.MIDL_user_free((void*) voidPtr);
+        Module1.MIDL_user_free((void*) pContext);
         *(int*) pphContext = 0;
         return 1;
       }
-      *(int*) ((int) voidPtr + 12) = 0;
+      *(int*) ((int) pContext + 12) = 0;
       lMode = 1;
-      *(int*) pphContext = (int) voidPtr;
+      *(int*) pphContext = (int) pContext;
     }
     if (lMode == 1)
     {
       DOWNSRV_CONTEXT_TYPE* downsrvContextTypePtr = (DOWNSRV_CONTEXT_TYPE*) *(int*) pphContext;
       if (downsrvContextTypePtr != null)
       {
-        int num1 = *(int*) ((int) downsrvContextTypePtr + 12);
-        if (num1 >= *(int*) ((int) downsrvContextTypePtr + 8))
+        int i = *(int*) ((int) downsrvContextTypePtr + 12);
+        if (i >= *(int*) ((int) downsrvContextTypePtr + 8))
           return 1;
-        DOWNSRVREASON* entry = (DOWNSRVREASON*) (num1 * 186 + *(int*) ((int) downsrvContextTypePtr + 4));
-        *(int*) ((int) downsrvContextTypePtr + 12) = num1 + 1;
+        DOWNSRVREASON* entry = (DOWNSRVREASON*) (i * 186 + *(int*) ((int) downsrvContextTypePtr + 4));
+        *(int*) ((int) downsrvContextTypePtr + 12) = i + 1;
         *(int*) pulRuleNum = *(int*) entry;
         *pusProtocol = *(ushort*) ((int) entry + 52);
         *(int*) pulTimeToRestore = *(int*) ((int) entry + 182);
@@ -579,7 +579,7 @@ internal partial class Module1
         *(sbyte*) ((int) pszReason + 127) = (sbyte) 0;
         return 0;
       }
-      num = 2U;
+      result = 2U;
     }
     if (lMode == 2)
     {
@@ -591,9 +591,9 @@ internal partial class Module1
         *(int*) pphContext = 0;
       }
       else
-        num = 2U;
+        result = 2U;
     }
-    return num;
+    return result;
   }
 
   internal static unsafe uint GetRuleTestResults(
@@ -602,41 +602,41 @@ internal partial class Module1
     uint* pulRuleNum,
     byte* pszReason)
   {
-    uint num = 0;
+    uint result = 0;
     if (phContext != null)
     {
-      int num1 = *(int*) ((int) phContext + 12);
-      if (num1 >= *(int*) ((int) phContext + 8))
-        num = 1U;
+      int i = *(int*) ((int) phContext + 12);
+      if (i >= *(int*) ((int) phContext + 8))
+        result = 1U;
       else
       {
-        RULEDIAGS* entry = (RULEDIAGS*) (num1 * 80 + *(int*) ((int) phContext + 4));
-        *(int*) ((int) phContext + 12) = num1 + 1;
+        RULEDIAGS* entry = (RULEDIAGS*) (i * 80 + *(int*) ((int) phContext + 4));
+        *(int*) ((int) phContext + 12) = i + 1;
         lstrcpynA((sbyte*) pszReason, (sbyte*) entry, 256);
         *(sbyte*) ((int) pszReason + 255) = (sbyte) 0;
         *(int*) pulRuleNum = *(int*) ((int) phContext + 12);
       }
     }
     else
-      num = 2U;
-    return num;
+      result = 2U;
+    return result;
   }
 
   internal static unsafe uint CloseRuleTest(void* rpc_handle, void** pphContext)
   {
-    uint num1 = 0;
-    RULETST_CONTEXT_TYPE* voidPtr = (RULETST_CONTEXT_TYPE*) *(int*) pphContext;
-    if (voidPtr != null)
+    uint result = 0;
+    RULETST_CONTEXT_TYPE* pContext = (RULETST_CONTEXT_TYPE*) *(int*) pphContext;
+    if (pContext != null)
     {
-      uint num2 = (uint) *(int*) ((int) voidPtr + 4);
-      if (num2 != 0U)
-        free((void*) num2);
+      uint lines = (uint) *(int*) ((int) pContext + 4);
+      if (lines != 0U)
+        free((void*) lines);
       Module1.MIDL_user_free((void*) *(int*) pphContext);
       *(int*) pphContext = 0;
     }
     else
-      num1 = 2U;
-    return num1;
+      result = 2U;
+    return result;
   }
 
   internal static unsafe uint ResetDownedServers(void* rpc_handle)
@@ -795,9 +795,9 @@ internal partial class Module1
   internal static unsafe void UpdateWideStringLength(WideString.WriteTo* c)
   {
     int num;
-    char* src1 = (char*) *(int*) *(int*) c;
-    if (src1 != null)
-      num = lstrlenW(src1);
+    char* psz = (char*) *(int*) *(int*) c;
+    if (psz != null)
+      num = lstrlenW(psz);
     else
       num = 0;
     *(int*) ((int) *(int*) c + 4) = num;
@@ -903,9 +903,9 @@ internal partial class Module1
 
   internal static unsafe void FreeVersionBlock(VERBLOCK* pblock)
   {
-    uint hKey = (uint) *(int*) pblock;
-    if (hKey != 0U)
-      free((void*) hKey);
+    uint block = (uint) *(int*) pblock;
+    if (block != 0U)
+      free((void*) block);
     memset((void*) pblock, 0, 8U);
   }
 
@@ -931,7 +931,7 @@ internal partial class Module1
 
   internal static unsafe uint SetTrailingBackslash(sbyte* pszPath, uint dwLen, int fBackslash)
   {
-    uint num1 = 0;
+    uint result = 0;
     int L = lstrlenA(pszPath);
     if (L > 0 && ((int) *(sbyte*) ((int) pszPath + L - 1) == 92 ? 1 : 0) != fBackslash)
     {
@@ -943,12 +943,12 @@ internal partial class Module1
           *(sbyte*) ((int) L + (int) pszPath + 1) = (sbyte) 0;
         }
         else
-          num1 = 1U;
+          result = 1U;
       }
       else
         *(sbyte*) ((int) L + (int) pszPath - 1) = (sbyte) 0;
     }
-    return num1;
+    return result;
   }
 
   internal static void RegisterAutoStart()

@@ -8,31 +8,31 @@ namespace DocTransportNET
         internal static unsafe int ScheduleVMNotify([In] sbyte* pszNotifyData, [In] sbyte* pszUserID, [In] sbyte* pszFaxGUID)
         {
             // calloc zeroes all 1748 bytes, so every field not written below starts at zero.
-            _send_info* ptr = (_send_info*)calloc(1U, 1748U);
-            if (ptr == null)
+            _send_info* psi = (_send_info*)calloc(1U, 1748U);
+            if (psi == null)
             {
                 return -10;
             }
             // Each copy is bounded by its field size and terminated explicitly: 120 bytes at
             // offset 0, 22 at offset 256, and 65 at offset 1682.
-            _ = lstrcpynA((sbyte*)ptr, pszNotifyData, 0x78);
-            *((sbyte*)ptr + 119) = 0;
-            _send_info* ptr2 = (_send_info*)((byte*)ptr + 256);
-            _ = lstrcpynA((sbyte*)ptr2, pszUserID, 22);
-            *((sbyte*)ptr2 + 21) = 0;
-            *(int*)((byte*)ptr + 982) = _time32(null);
-            _send_info* ptr3 = (_send_info*)((byte*)ptr + 1682);
-            _ = lstrcpynA((sbyte*)ptr3, pszFaxGUID, 0x41);
-            *((sbyte*)ptr3 + 64) = 0;
+            _ = lstrcpynA((sbyte*)psi, pszNotifyData, 0x78);
+            *((sbyte*)psi + 119) = 0;
+            _send_info* pUser = (_send_info*)((byte*)psi + 256);
+            _ = lstrcpynA((sbyte*)pUser, pszUserID, 22);
+            *((sbyte*)pUser + 21) = 0;
+            *(int*)((byte*)psi + 982) = _time32(null);
+            _send_info* pGuid = (_send_info*)((byte*)psi + 1682);
+            _ = lstrcpynA((sbyte*)pGuid, pszFaxGUID, 0x41);
+            *((sbyte*)pGuid + 64) = 0;
             // On success the queue owns the record. On failure it is freed here and -11 is
             // returned. -10 means the allocation failed.
-            int num = listWriteQueue(g_pVMNotifyQueue, ptr, null);
-            if (num != 0)
+            int result = listWriteQueue(g_pVMNotifyQueue, psi, null);
+            if (result != 0)
             {
-                free(ptr);
-                num = -11;
+                free(psi);
+                result = -11;
             }
-            return num;
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -67,10 +67,10 @@ namespace DocTransportNET
         internal static unsafe void DeinitTableDesc(TABLEDESC* pTD)
         {
             // The handle is cleared after closing, so a second call does nothing.
-            uint num = *(uint*)((byte*)pTD + 12L);
-            if (num != 0U)
+            uint hMutex = *(uint*)((byte*)pTD + 12L);
+            if (hMutex != 0U)
             {
-                CloseHandle((void*)num);
+                CloseHandle((void*)hMutex);
                 *(int*)((byte*)pTD + 12L) = 0;
             }
         }
@@ -320,8 +320,8 @@ namespace DocTransportNET
                 // A start channel of 0 matches any channel. Otherwise usChannel must lie in the
                 // inclusive range from the start (offset 278) to the end (offset 280). For
                 // example, a range of 3..6 accepts channels 3 through 6.
-                ushort num = *(ushort*)((byte*)data + 278L);
-                if (num == 0 || ((usChannel >= num) && (usChannel <= *(ushort*)((byte*)data + 280L))))
+                ushort usStart = *(ushort*)((byte*)data + 278L);
+                if (usStart == 0 || ((usChannel >= usStart) && (usChannel <= *(ushort*)((byte*)data + 280L))))
                 {
                     // Only the first match is taken. It is unlinked before returning, so the
                     // caller owns the item.
