@@ -25,7 +25,7 @@ internal partial class Module1
   {
     lstrcpynA(pszDst, pszSrc, nMax);
     if (nMax > 0)
-      *(sbyte*) ((int) nMax + (int) pszDst - 1) = (sbyte) 0;
+      *(sbyte*) (nMax + (int) pszDst - 1) = 0;
     return pszDst;
   }
 
@@ -133,7 +133,7 @@ internal partial class Module1
   internal static unsafe void EraseStringTreeNodes(std.StringTree* c, std.TreeNode* _Rootnode)
   {
     std.TreeNode* p = _Rootnode;
-    if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
+    if (*(sbyte*) ((int) _Rootnode + 13) != 0)
       return;
     do
     {
@@ -143,7 +143,7 @@ internal partial class Module1
       Module1.delete((void*) _Rootnode);
       _Rootnode = p;
     }
-    while (*(sbyte*) ((int) p + 13) == (sbyte) 0);
+    while (*(sbyte*) ((int) p + 13) == 0);
   }
 
   internal static unsafe void DestroyTreeValue(std.TreeValue* c)
@@ -172,16 +172,16 @@ internal partial class Module1
     std.DatabasePointerAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 1073741823;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count << 2);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (CDTDatabase**) 0;
+        return null;
       }
     }
     return (CDTDatabase**) p;
@@ -204,16 +204,16 @@ internal partial class Module1
     std.DatabasePointerArrayAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 1073741823;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count << 2);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (CDTDatabase***) 0;
+        return null;
       }
     }
     return (CDTDatabase***) p;
@@ -264,16 +264,16 @@ internal partial class Module1
     std.ListNodeAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 357913941;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count * 12U);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.ListNode*) 0;
+        return null;
       }
     }
     return (std.ListNode*) p;
@@ -283,16 +283,16 @@ internal partial class Module1
     std.TreeNodeAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 107374182;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count * 40U);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.TreeNode*) 0;
+        return null;
       }
     }
     return (std.TreeNode*) p;
@@ -302,16 +302,16 @@ internal partial class Module1
     std.MapNodeAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 178956970;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count * 24U);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.MapNode*) 0;
+        return null;
       }
     }
     return (std.MapNode*) p;
@@ -319,16 +319,16 @@ internal partial class Module1
 
   internal static unsafe std.TreeNode* AllocateTreeNodes(uint _Count, std.TreeNode* _Hint)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 107374182;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count * 40U);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.TreeNode*) 0;
+        return null;
       }
     }
     return (std.TreeNode*) p;
@@ -336,16 +336,16 @@ internal partial class Module1
 
   internal static unsafe std.MapNode* AllocateMapNodes(uint _Count, std.MapNode* _Hint)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 178956970;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count * 24U);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std.MapNode*) 0;
+        return null;
       }
     }
     return (std.MapNode*) p;
@@ -396,7 +396,7 @@ internal partial class Module1
   internal static unsafe uint RemoteBoardCopy(void* rpc_handle, byte* pszSource, byte* pszDest)
   {
     int lastError;
-    if ((long) CopyFileA((sbyte*) pszSource, (sbyte*) pszDest, 0) != 0L)
+    if (CopyFileA((sbyte*) pszSource, (sbyte*) pszDest, 0) != 0)
       lastError = 0;
     else
       lastError = (int) GetLastError();
@@ -472,8 +472,8 @@ internal partial class Module1
     *(int*) ((int) findruleContextTypePtr + 4) = 0;
     LCRGetRule(0, (LCRROUTEENTRY*) ((int) pData + 4));
     *(short*) pusNumRules = (short) *(int*) ((int) findruleContextTypePtr + 8);
-    *(short*) pData = (short) 0;
-    *(short*) ((int) pData + 2) = (short) 1024;
+    *(short*) pData = 0;
+    *(short*) ((int) pData + 2) = 1024;
     *(int*) pphContext = (int) findruleContextTypePtr;
     return 0;
   }
@@ -483,15 +483,15 @@ internal partial class Module1
     uint connection = Module1.AcceptConnection(rpc_handle);
     if (connection != 0U)
       return connection;
-    *(short*) ((int) pData + 2) = (short) 0;
-    *(short*) pData = (short) 0;
+    *(short*) ((int) pData + 2) = 0;
+    *(short*) pData = 0;
     int i = *(int*) ((int) phContext + 4);
     if (i >= *(int*) ((int) phContext + 8) - 1)
       return 1;
     int next = i + 1;
     *(int*) ((int) phContext + 4) = next;
     LCRGetRule(next, (LCRROUTEENTRY*) ((int) pData + 4));
-    *(short*) ((int) pData + 2) = (short) 1024;
+    *(short*) ((int) pData + 2) = 1024;
     return 0;
   }
 
@@ -506,7 +506,7 @@ internal partial class Module1
     int* plMaxEntries,
     byte* pszEntries)
   {
-    return Module1.dtLoadDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszEntries, *plMaxEntries, 0, 0, plMaxEntries, (int*) 0);
+    return Module1.dtLoadDestinationTableEntries((sbyte*) pszTableName, (sbyte*) pszEntries, *plMaxEntries, 0, 0, plMaxEntries, null);
   }
 
   internal static unsafe uint SavePrefixTable(
@@ -574,9 +574,9 @@ internal partial class Module1
         *pusProtocol = *(ushort*) ((int) entry + 52);
         *(int*) pulTimeToRestore = *(int*) ((int) entry + 182);
         lstrcpynA((sbyte*) pszServer, (sbyte*) ((int) entry + 4), 48);
-        *(sbyte*) ((int) pszServer + 47) = (sbyte) 0;
+        *(sbyte*) ((int) pszServer + 47) = 0;
         lstrcpynA((sbyte*) pszReason, (sbyte*) ((int) entry + 54), 128);
-        *(sbyte*) ((int) pszReason + 127) = (sbyte) 0;
+        *(sbyte*) ((int) pszReason + 127) = 0;
         return 0;
       }
       result = 2U;
@@ -613,7 +613,7 @@ internal partial class Module1
         RULEDIAGS* entry = (RULEDIAGS*) (i * 80 + *(int*) ((int) phContext + 4));
         *(int*) ((int) phContext + 12) = i + 1;
         lstrcpynA((sbyte*) pszReason, (sbyte*) entry, 256);
-        *(sbyte*) ((int) pszReason + 255) = (sbyte) 0;
+        *(sbyte*) ((int) pszReason + 255) = 0;
         *(int*) pulRuleNum = *(int*) ((int) phContext + 12);
       }
     }
@@ -647,9 +647,9 @@ internal partial class Module1
 
   internal static uint HexDigitValue(sbyte c)
   {
-    if ((int) c > 57)
-      return (uint) ((int) c - 55);
-    return (uint) ((int) c - 48);
+    if (c > 57)
+      return (uint) (c - 55);
+    return (uint) (c - 48);
   }
 
   internal static unsafe uint TestMLConnection(
@@ -679,8 +679,8 @@ internal partial class Module1
     tagRPCDestinationTableInfo* pDstTblInfo)
   {
     DestinationTableInfo* tableInfo = (DestinationTableInfo*) ((int) pDstTblInfo + 4);
-    *(short*) pDstTblInfo = (short) 0;
-    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    *(short*) pDstTblInfo = 0;
+    *(short*) ((int) pDstTblInfo + 2) = 1396;
     return Module1.dtLoadDestinationTableInfo((sbyte*) ((int) tableInfo + 4), tableInfo);
   }
 
@@ -688,8 +688,8 @@ internal partial class Module1
     void* rpc_handle,
     tagRPCDestinationTableInfo* pDstTblInfo)
   {
-    *(short*) pDstTblInfo = (short) 0;
-    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    *(short*) pDstTblInfo = 0;
+    *(short*) ((int) pDstTblInfo + 2) = 1396;
     return Module1.dtSaveDestinationTableInfo((DestinationTableInfo*) ((int) pDstTblInfo + 4));
   }
 
@@ -697,8 +697,8 @@ internal partial class Module1
     void* rpc_handle,
     tagRPCDestinationTableInfo* pDstTblInfo)
   {
-    *(short*) pDstTblInfo = (short) 0;
-    *(short*) ((int) pDstTblInfo + 2) = (short) 1396;
+    *(short*) pDstTblInfo = 0;
+    *(short*) ((int) pDstTblInfo + 2) = 1396;
     return Module1.dtDeleteDestinationTableInfo((DestinationTableInfo*) ((int) pDstTblInfo + 4));
   }
 
@@ -757,7 +757,7 @@ internal partial class Module1
     if (Module1.g_pszCallingCards == null || WaitForSingleObject(Module1.g_hCallingCardMutex, uint.MaxValue) != 0U)
       return;
     free((void*) Module1.g_pszCallingCards);
-    Module1.g_pszCallingCards = (sbyte*) 0;
+    Module1.g_pszCallingCards = null;
     ReleaseMutex(Module1.g_hCallingCardMutex);
   }
 
@@ -775,7 +775,7 @@ internal partial class Module1
   internal static unsafe void InitCallingCardTable()
   {
     if (Module1.g_hCallingCardMutex == null)
-      Module1.g_hCallingCardMutex = CreateMutexA((_SECURITY_ATTRIBUTES*) 0, 0, (sbyte*) 0);
+      Module1.g_hCallingCardMutex = CreateMutexA(null, 0, null);
     Module1.ReadCallingCardTable();
   }
 
@@ -784,12 +784,12 @@ internal partial class Module1
     if (Module1.g_hCallingCardMutex != null)
     {
       CloseHandle(Module1.g_hCallingCardMutex);
-      Module1.g_hCallingCardMutex = (void*) 0;
+      Module1.g_hCallingCardMutex = null;
     }
     if (Module1.g_pszCallingCards == null)
       return;
     free((void*) Module1.g_pszCallingCards);
-    Module1.g_pszCallingCards = (sbyte*) 0;
+    Module1.g_pszCallingCards = null;
   }
 
   internal static unsafe void UpdateWideStringLength(WideString.WriteTo* c)
@@ -870,7 +870,7 @@ internal partial class Module1
   internal static unsafe void EraseMapNodes(std.MapTree* c, std.MapNode* _Rootnode)
   {
     std.MapNode* p = _Rootnode;
-    if (*(sbyte*) ((int) _Rootnode + 13) != (sbyte) 0)
+    if (*(sbyte*) ((int) _Rootnode + 13) != 0)
       return;
     do
     {
@@ -879,23 +879,23 @@ internal partial class Module1
       Module1.delete((void*) _Rootnode);
       _Rootnode = p;
     }
-    while (*(sbyte*) ((int) p + 13) == (sbyte) 0);
+    while (*(sbyte*) ((int) p + 13) == 0);
   }
 
   internal static unsafe std._Container_proxy* AllocateContainerProxies(
     std.ContainerProxyAllocator* c,
     uint _Count)
   {
-    void* p = (void*) 0;
-    if ((int) _Count != 0)
+    void* p = null;
+    if (_Count != 0)
     {
       int num = 536870911;
-      if ((long) num >= (long) _Count)
+      if (num >= _Count)
         p = Module1.@new(_Count << 3);
       if (p == null)
       {
         Module1.ThrowOutOfMemory();
-        return (std._Container_proxy*) 0;
+        return null;
       }
     }
     return (std._Container_proxy*) p;
@@ -911,10 +911,10 @@ internal partial class Module1
 
   internal static unsafe CFileVersion* ConstructFileVersion(CFileVersion* c, HINSTANCE__* hModule)
   {
-    *(short*) ((int) c + 588) = (short) 0;
-    *(short*) ((int) c + 590) = (short) 0;
-    *(short*) ((int) c + 592) = (short) 0;
-    *(short*) ((int) c + 594) = (short) 0;
+    *(short*) ((int) c + 588) = 0;
+    *(short*) ((int) c + 590) = 0;
+    *(short*) ((int) c + 592) = 0;
+    *(short*) ((int) c + 594) = 0;
     memset((void*) c, 0, 64U);
     memset((void*) ((int) c + 596), 0, 8U);
     memset((void*) ((int) c + 604), 0, 3120U);
@@ -933,20 +933,20 @@ internal partial class Module1
   {
     uint result = 0;
     int L = lstrlenA(pszPath);
-    if (L > 0 && ((int) *(sbyte*) ((int) pszPath + L - 1) == 92 ? 1 : 0) != fBackslash)
+    if (L > 0 && (*(sbyte*) ((int) pszPath + L - 1) == 92 ? 1 : 0) != fBackslash)
     {
       if (fBackslash != 0)
       {
         if (L < (int) dwLen - 1)
         {
-          *(sbyte*) (L + (int) pszPath) = (sbyte) 92;
-          *(sbyte*) ((int) L + (int) pszPath + 1) = (sbyte) 0;
+          *(sbyte*) (L + (int) pszPath) = 92;
+          *(sbyte*) (L + (int) pszPath + 1) = 0;
         }
         else
           result = 1U;
       }
       else
-        *(sbyte*) ((int) L + (int) pszPath - 1) = (sbyte) 0;
+        *(sbyte*) (L + (int) pszPath - 1) = 0;
     }
     return result;
   }
@@ -1010,7 +1010,7 @@ internal partial class Module1
   {
     StrNCatA(pszDst, pszSrc, nMax - lstrlenA(pszDst));
     if (nMax > 0)
-      *(sbyte*) ((int) nMax + (int) pszDst - 1) = (sbyte) 0;
+      *(sbyte*) (nMax + (int) pszDst - 1) = 0;
     return pszDst;
   }
 
@@ -1044,7 +1044,7 @@ internal partial class Module1
   internal static unsafe void UpdateRuleFlag(
     CDTDialingRules.INFOTYPE* c)
   {
-    if (*(byte*) ((int) c + 1072) == (byte) 0)
+    if (*(byte*) ((int) c + 1072) == 0)
       *(int*) ((int) c + 164) = *(int*) ((int) c + 164) | 1024;
     else
       *(int*) ((int) c + 164) = *(int*) ((int) c + 164) & -1025;
@@ -1096,12 +1096,7 @@ internal partial class Module1
   {
     if (Module1.GetCachedState() == 0)
       return false;
-    int num;
-    if ((int) Module1.ReadStateActive() == 0)
-      num = 0;
-    else
-      num = 1;
-    return num != 0;
+    return Module1.ReadStateActive() != 0;
   }
 
   internal static void RecalcCurrentLoad()

@@ -48,13 +48,11 @@ namespace DocTransportNET
             {
                 // Only the prefix length is compared, which makes this a starts-with test. An
                 // empty prefix compares nothing and reports a match.
-                int num2 = lstrlenA(pszStr);
-                num = strncmp((sbyte*)*(int*)c, pszStr, (uint)num2);
+                num = strncmp((sbyte*)*(int*)c, pszStr, (uint)lstrlenA(pszStr));
             }
             else
             {
-                int num3 = lstrlenA(pszStr);
-                num = _strnicmp((sbyte*)*(int*)c, pszStr, (uint)num3);
+                num = _strnicmp((sbyte*)*(int*)c, pszStr, (uint)lstrlenA(pszStr));
             }
             return num == 0;
         }
