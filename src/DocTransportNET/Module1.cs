@@ -1,9 +1,5 @@
-using Microsoft.Win32;
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Security.Permissions;
-using System.Timers;
 
 namespace DocTransportNET;
 
